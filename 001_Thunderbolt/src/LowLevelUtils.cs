@@ -1,0 +1,112 @@
+/*
+ * Gets the Windows shield stock icon for WPF and Windows Forms, and converts icons to WPF image
+ * sources. GetUACIconResult asks the shell for the shield icon in large or small size.
+ * GetUacImageSource wraps the large icon as a WPF ImageSource, and SetUacShield puts the small one
+ * on a menu item. NativeMethods holds the P/Invoke declarations and structures these calls rely
+ * on.
+ */
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Thunderbolt.Model;
+
+namespace Thunderbolt
+{
+    class LowLevelUtils
+    {
+        /// <summary>
+        /// Converts the icon to a Bitmap, takes a GDI bitmap handle from it, then copies that
+        /// handle into a WPF BitmapSource; the empty rectangle keeps the whole image.
+        /// </summary>
+        public static System.Windows.Media.ImageSource GetSystemIconAsImage(System.Drawing.Icon icon)
+        {
+            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(icon.ToBitmap().GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+        }
+
+        public static System.Windows.Media.ImageSource GetUacImageSource()
+        {
+            // Uses the large shield icon, because small is passed as false.
+            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(GetUACIconResult(false).hIcon, System.Windows.Int32Rect.Empty, null);
+        }
+
+        private static NativeMethods.SHSTOCKICONINFO GetUACIconResult(bool small)
+        {
+            NativeMethods.SHSTOCKICONINFO icoInfo = new NativeMethods.SHSTOCKICONINFO();
+            // cbSize must hold the marshaled struct size before the call, because
+            // SHGetStockIconInfo reads it to know which structure layout it was given.
+            icoInfo.cbSize = (UInt32)Marshal.SizeOf(icoInfo);
+            // SHGSI_ICON asks for an icon handle in hIcon; adding SHGSI_SMALLICON switches the
+            // request to the small size.
+            NativeMethods.SHGSI shgsiFlag = small ? (NativeMethods.SHGSI.SHGSI_ICON | NativeMethods.SHGSI.SHGSI_SMALLICON) : (NativeMethods.SHGSI.SHGSI_ICON);
+            // The returned status is not checked, and the struct is returned as the call left it.
+            NativeMethods.SHGetStockIconInfo(NativeMethods.SHSTOCKICONID.SIID_SHIELD, shgsiFlag, ref icoInfo);
+            return icoInfo;
+        }
+
+        public static void SetUacShield(ToolStripMenuItem menuItem)
+        {
+            // Menu items get the small shield icon.
+            NativeMethods.SHSTOCKICONINFO icoInfo = GetUACIconResult(true);
+            menuItem.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
+            try
+            {
+                // A failed conversion is logged and the item keeps whatever image it had; the
+                // transparency setting below is applied either way.
+                menuItem.Image = System.Drawing.Bitmap.FromHicon(icoInfo.hIcon);
+            }
+            catch
+            {
+                EtwLogger.Log.DebugTrace("failed to create UAC icon");
+            }
+            // Black pixels in the menu image are drawn as transparent.
+            menuItem.ImageTransparentColor = System.Drawing.Color.Black;
+        }
+
+
+        static class NativeMethods
+        {
+            internal const int BCM_FIRST = 0x1600; //Normal button
+            /// <summary>
+            /// The value is BCM_FIRST plus an offset: 0x1600 + 0x000C = 0x160C.
+            /// </summary>
+            internal const int BCM_SETSHIELD = (BCM_FIRST + 0x000C);
+
+            [DllImport("user32")]
+            internal extern static UInt32 SendMessage(IntPtr hWnd, UInt32 msg, UInt32 wParam, UInt32 lParam);
+
+            [DllImport("Shell32.dll", SetLastError = false)]
+            internal static extern int SHGetStockIconInfo(SHSTOCKICONID siid, SHGSI uFlags, ref SHSTOCKICONINFO psii);
+
+            [Flags]
+            internal enum SHGSI : uint
+            {
+                SHGSI_ICON = 0x000000100,
+                SHGSI_SMALLICON = 0x000000001
+            }
+
+            internal enum SHSTOCKICONID : uint
+            {
+                /// <summary>
+                /// Stock icon index passed as siid to select the shield.
+                /// </summary>
+                SIID_SHIELD = 77
+            };
+
+            /// <summary>
+            /// The sequential Unicode layout matches the native structure, and szPath is marshaled
+            /// as an inline buffer of 260 characters, so Marshal.SizeOf includes that buffer.
+            /// </summary>
+            [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+            internal struct SHSTOCKICONINFO
+            {
+                public uint cbSize;
+                public IntPtr hIcon;
+                public int iSysIconIndex;
+                public int iIcon;
+                [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+                public string szPath;
+            };
+        }
+
+    }
+}

@@ -1,0 +1,23 @@
+using PESetup;
+using Thunderbolt.Resources;
+using System;
+using System.Management;
+using System.Windows;
+
+namespace Thunderbolt.Model
+{
+    public enum ThunderBoltDevicePowerMode : uint
+    {
+        Self = 0,
+        BusNormal = 1,
+        BusHigh = 2,
+        Unknown = 3
+    }
+
+    [Flags]
+    public enum UserNotified : byte
+    {
+        NotNotified = 0,
+        Notified = 1 << 0,
+    }
+}
