@@ -91,9 +91,8 @@ namespace System.Management
             string path = null;
             string text = null;
             XDocument before = null;
-            while (true)
+            for (; ; Thread.Sleep(PollMilliseconds))
             {
-                Thread.Sleep(PollMilliseconds);
                 try
                 {
                     string newPath = StateFile.FilePath;
