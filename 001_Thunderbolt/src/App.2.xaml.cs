@@ -1,4 +1,3 @@
-using PesNvmUpdate;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;

@@ -20,9 +20,8 @@ using System.Windows.Threading;
 using Microsoft.Win32;
 using Thunderbolt.GUI;
 using Thunderbolt.Model;
-using Thunderbolt.Model.WMIConsts.Events;
+using static Thunderbolt.Model.WMIConsts.Events;
 using Thunderbolt.Resources;
-using TbtPreBootSecurityGUI;
 using System.Windows.Input;
 
 using System.IO.Pipes;
@@ -30,10 +29,8 @@ using System.IO.Pipes;
 using Application = System.Windows.Application;
 using System.Reflection;
 using Microsoft.Toolkit.Uwp.Notifications;
-using Toolkit.Uwp.Notifications;
 using Windows.UI.Notifications;
 using Windows.Data.Xml.Dom;
-using QueryString.NET;
 
 namespace Thunderbolt
 {
@@ -342,13 +339,6 @@ namespace Thunderbolt
 
 
             contextMenu.AddNotifyIcon();
-            
-            if (StartupArgs.ContainsKey(screenManager.TestWithNoService))
-                StartupArgs.Remove(screenManager.TestWithNoService);
-
-            if (StartupArgs.ContainsKey(screenManager.TestScreenKey))
-                StartupArgs.Remove(screenManager.TestScreenKey);
-            
 
             // Silent or -Embedding launches quit quietly when another instance is main. An
             // interactive launch passes true, so the running main instance is told to bring its

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 
-using PesNvmUpdate;
 
 namespace Thunderbolt.GUI {
     public class CommandHelper : ICommand {

@@ -3,8 +3,6 @@ using System.Windows.Media;
 
 using System.ComponentModel;
 
-using PesNvmUpdate;
-using PesPackages.Common;
 using System.Drawing;
 
 namespace Thunderbolt.GUI

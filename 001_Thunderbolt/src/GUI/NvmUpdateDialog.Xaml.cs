@@ -1,9 +1,7 @@
-using PesNvmUpdate;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using PesPackages.Common;
 using System.Drawing;
 
 namespace Thunderbolt.GUI

@@ -5,8 +5,6 @@ using System.Windows.Media;
 using System.ComponentModel;
 
 using System.Windows.Forms;
-using PesNvmUpdate;
-using PesPackages.Common;
 using System.Drawing;
 
 namespace Thunderbolt.GUI {

@@ -1,4 +1,3 @@
-using PESetup;
 using Thunderbolt.Resources;
 using System;
 using System.Management;
@@ -18,6 +17,7 @@ namespace Thunderbolt.Model
     public enum UserNotified : byte
     {
         NotNotified = 0,
+        None = NotNotified,
         Notified = 1 << 0,
     }
 }

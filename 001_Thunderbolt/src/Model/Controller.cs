@@ -144,6 +144,7 @@ namespace Thunderbolt.Model
         public Controller()
         {
             SecurityLevel = ThunderBoltSecurityLevel.Unknown;
+            Ports = new ObservableCollection<Port>();
         }
 
         public Port FindPort(uint controllerPortNumber)

@@ -332,6 +332,14 @@ namespace Thunderbolt.Model
         }
         public void UpdateDisplayPortNumbers()
         {
+            foreach (var controller in Controllers)
+            {
+                uint number = 1;
+                foreach (var port in controller.Ports)
+                {
+                    port.DisplayPortNumber = number++;
+                }
+            }
         }
 
         /// <summary>

@@ -172,9 +172,9 @@ namespace Thunderbolt.Model
                 NeedsWarning = oldDeviceConnected;
 
                 OnPropertyChanged("SelectedDecisionItem");
-                OnPropertyChanged("isDoNotConnect");
-                OnPropertyChanged("isConnectOnce");
-                OnPropertyChanged("isAlwaysConnect");
+                OnPropertyChanged("IsDoNotConnect");
+                OnPropertyChanged("IsConnectOnce");
+                OnPropertyChanged("IsAlwaysConnect");
             }
         }
 
@@ -530,7 +530,7 @@ namespace Thunderbolt.Model
                 _warnings = value & EpWarningFilter;
                 SelectedWarning = Enum.GetValues(typeof(EpWarning))
                     .Cast<EpWarning>()
-                    .FirstOrDefault(item => (item & _warnings) == item);
+                    .FirstOrDefault(item => item != EpWarning.None && (item & _warnings) == item);
             }
         }
 
@@ -629,7 +629,7 @@ namespace Thunderbolt.Model
 
                 SelectedError = Enum.GetValues(typeof(EpError))
                     .Cast<EpError>()
-                    .FirstOrDefault(item => (item & value) == item)
+                    .FirstOrDefault(item => item != EpError.None && (item & value) == item)
                     .GetProperties();
             }
         }

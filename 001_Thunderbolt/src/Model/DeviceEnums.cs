@@ -1,4 +1,3 @@
-using PESetup;
 using System;
 
 using System.Windows.Controls;
@@ -10,6 +9,7 @@ namespace Thunderbolt.Model
     [Flags]
     public enum EpWarning : byte
     {
+        None = 0,
         [Notification(PopupMessage = "WARNING_DEVICE_BW", InfoMessage = "WARNING_DEVICE_BW")]
         QosNoBwAvailable = 1 << 0,
         [Notification(PopupMessage = "WARNING_GPU_NOT_SUPPORTED", InfoMessage = "WARNING_GPU_NOT_SUPPORTED")]
@@ -29,6 +29,7 @@ namespace Thunderbolt.Model
     [Flags]
     public enum EpError : byte
     {
+        None = 0,
         [Notification(PopupMessage = "ERROR_FIRMWARE_DOESNT_ALLOW_NON_CERT_DEVICES")]
         NotCert = 1 << 0,
         [Notification(PopupMessage = "ERROR_CHAIN_DEVICE_ERROR")]

@@ -1,7 +1,5 @@
-using PESetup;
 
 using Microsoft.Win32;
-using PesPackages.Common;
 using Thunderbolt.Resources;
 
 namespace Thunderbolt.Model

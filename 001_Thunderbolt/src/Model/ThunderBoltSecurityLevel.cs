@@ -1,4 +1,3 @@
-using PESetup;
 
 using System.Windows.Controls;
 using Thunderbolt.Resources;

@@ -1,10 +1,8 @@
-using PESetup;
 
 using System;
 using System.Management;
 using System.Xml.Serialization;
 
-using Thunderbolt.Common;
 
 namespace Thunderbolt.Model {
     public static class WMIUtils {

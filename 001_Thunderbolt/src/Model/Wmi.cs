@@ -376,6 +376,36 @@ namespace Thunderbolt.Model
         }
 
         /// <summary>
+        /// Update the port's User Notified bitmap in storage (TbtPort.SetUserNotified).
+        /// </summary>
+        public bool UpdateUserNotified(Port port)
+        {
+            EtwLogger.Log.WmiProcedure(port.InstanceName, WMIConsts.Port.SetUserNotified, port.UserNotified.ToString(), "");
+
+            try
+            {
+                using (var searcher = WMIUtils.GetEnumeration(WMIConsts.Port.Path,
+                                      string.Format("{0}='{1}'", WMIConsts.Port.InstanceName, port.InstanceName.Replace(@"\", @"\\"))))
+                {
+                    foreach (ManagementObject queryObj in searcher.Get())
+                    {
+                        ManagementBaseObject inParams = queryObj.GetMethodParameters(WMIConsts.Port.SetUserNotified);
+                        inParams[WMIConsts.Port.UserNotifiedBitmap] = (uint)(byte)port.UserNotified;
+                        if (queryObj.InvokeMethod(WMIConsts.Port.SetUserNotified, inParams, null) == null)
+                        {
+                            return false;
+                        }
+                    }
+                }
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Get the controllers details from WMI.
         /// Merge controllers delevlopment pattern: object presence in collection indicate validity, to clear mark to its invalidity, or to remove if available.
         /// </summary>
@@ -924,6 +954,16 @@ namespace Thunderbolt.Model
                         {
                             return; // Skip creation of any device if we are over the max on both types
                         }
+
+                        uint position = (uint)k;
+                        dataStore.UpdateOrCreateDevice(null, type, controllerId, j, position,
+                                                       $"UUID-{(type == DeviceType.EP ? "Device" : "Computer")}-{i}-{j}-{position}",
+                                                       (device, arg) =>
+                                                       {
+                                                           device.ControllerId = controllerId;
+                                                           device.PositionInChain = position;
+                                                           UpdateTestDevice(device, arg);
+                                                       });
 
                         if (type == DeviceType.P2P)
                         {
