@@ -97,10 +97,10 @@ namespace Thunderbolt
         }
 
         /// <summary>
-        /// A single ThunderboltSingleton shared by all activations, used both to check the app
-        /// mutex and to message the main process.
+        /// The app's ThunderboltSingleton, the one that takes the app mutex at startup, used both to
+        /// check the app mutex and to message the main process.
         /// </summary>
-        private static ThunderboltSingleton AppInstance { get; } = new ThunderboltSingleton();
+        private static ThunderboltSingleton AppInstance => ((App)System.Windows.Application.Current).ThunderboltSingleton;
         private static RegistrationServices RegistrationService { get; } = new RegistrationServices();
     }
 }
