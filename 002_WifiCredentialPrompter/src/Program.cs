@@ -107,6 +107,7 @@ namespace WifiCredentialPrompter
             Application.SetCompatibleTextRenderingDefault( false );
 
             //Find the ICPS processes
+            XtraForm1 frm = null;
             Process[] processes = Process.GetProcessesByName("ICPS");
             if ( processes.Length > 0 )
             {
@@ -130,21 +131,22 @@ namespace WifiCredentialPrompter
                 }
                 if (hndl != IntPtr.Zero)
                 {
-                    XtraForm1 frm = new XtraForm1(iface_index, ssid, bssid, mask, mask2);
+                    frm = new XtraForm1(iface_index, ssid, bssid, mask, mask2);
                     frm.ShowDialog(new Win32Window(hndl));
                 }
                 else
                 {
-                    XtraForm1 frm = new XtraForm1(iface_index, ssid, bssid, mask, mask2);
+                    frm = new XtraForm1(iface_index, ssid, bssid, mask, mask2);
                     frm.ShowDialog();
                 }
             }
             else
             {
-                XtraForm1 frm = new XtraForm1(iface_index, ssid, bssid, mask, mask2);
+                frm = new XtraForm1(iface_index, ssid, bssid, mask, mask2);
                 frm.ShowDialog();
             }
-            Application.Run();
+            if (!frm.IsDisposed) // closed by Application.Exit: under Mono a new loop would never see its quit
+                Application.Run();
         }
 
         //Gets the name of the process owner via token

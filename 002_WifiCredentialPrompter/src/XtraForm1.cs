@@ -207,7 +207,7 @@ namespace WifiCredentialPrompter
                 textEdit_securitykey.Properties.PasswordChar = '*';
                 if (menu.Items.Count <= 0)
                 {
-                    this.Enabled = false;
+                    this.Load += delegate { this.Enabled = false; }; // a disabled form cannot be shown as a dialog
                     labelControl_status.Text = Properties.Resources.UseAvailableNetworks;
                     labelControl_status.Font = new System.Drawing.Font(labelControl_status.Font, System.Drawing.FontStyle.Bold);
                     labelControl_status.ForeColor = System.Drawing.Color.Red;

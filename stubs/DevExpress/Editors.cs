@@ -74,6 +74,17 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public LabelAutoSizeMode AutoSizeMode { get; set; }
 
+        // Drawn by hand: a Windows Forms label hides a line that does not fit whole, and cannot keep from wrapping.
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            TextFormatFlags flags = AutoEllipsis ? TextFormatFlags.EndEllipsis : TextFormatFlags.Default;
+            if (Appearance.TextOptions.WordWrap != WordWrap.NoWrap)
+                flags |= TextFormatFlags.WordBreak;
+            if (TextAlign == ContentAlignment.TopRight)
+                flags |= TextFormatFlags.Right;
+            TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, Enabled ? ForeColor : SystemColors.GrayText, flags);
+        }
+
         void ApplyAppearance()
         {
             if (Appearance.Options.UseFont && Appearance.Font != null)

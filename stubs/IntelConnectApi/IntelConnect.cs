@@ -1,5 +1,5 @@
 // Stand-in for the Wi-Fi connect service client (IntelConnectApi): a connect request succeeds when the
-// profile's authentication and key match a line of the networks file (WIFI_NETWORKS_FILE, default networks.txt beside this assembly).
+// profile's authentication and key match a line of the networks file (WIFI_NETWORKS_FILE, default networks.txt in the program's folder).
 using System;
 using System.IO;
 using System.Xml;
@@ -64,7 +64,7 @@ namespace IntelConnectApi
             Console.WriteLine("[IntelConnect] ConnectAP on interface " + index + ": " + ssid + " " + bssid + " remember=" + remember + " profile " + profileXml);
             string path = Environment.GetEnvironmentVariable("WIFI_NETWORKS_FILE");
             if (string.IsNullOrEmpty(path))
-                path = Path.Combine(Path.GetDirectoryName(typeof(WifiInterface).Assembly.Location), "networks.txt");
+                path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "networks.txt");
             if (!File.Exists(path))
             {
                 Console.WriteLine("[IntelConnect] no networks file " + path);
