@@ -6,8 +6,12 @@
  * on.
  */
 using System;
+using System.Diagnostics;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Security.Principal;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Thunderbolt.Model;
 
 namespace Thunderbolt
@@ -62,6 +66,57 @@ namespace Thunderbolt
             menuItem.ImageTransparentColor = System.Drawing.Color.Black;
         }
 
+        public static bool IsAdmin()
+        {
+            return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+        }
+
+        /// <summary>
+        /// One pipe per session, so instances of other users' sessions do not meet.
+        /// </summary>
+        public static string pipeName()
+        {
+            return "ThunderboltNamedPipeServer" + Process.GetCurrentProcess().SessionId.ToString();
+        }
+
+        /// <summary>
+        /// Starts this program again with the given arguments, elevated through the runas verb when
+        /// asked; false when it could not be started (for example, the user declined elevation).
+        /// </summary>
+        public static bool RunYourself(string args, bool elevated)
+        {
+            ProcessStartInfo processInfo = new ProcessStartInfo(Application.ExecutablePath, args);
+            if (elevated)
+                processInfo.Verb = "runas";
+            try
+            {
+                return Process.Start(processInfo) != null;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// A value under HKEY_LOCAL_MACHINE, or null when the key or the value is missing.
+        /// </summary>
+        public static object ReadRegistryValue(string subKey, string name)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(subKey))
+            {
+                return (key == null) ? null : key.GetValue(name);
+            }
+        }
+
+        /// <summary>
+        /// Closes every open window whose caption is the given one.
+        /// </summary>
+        public static void CloseMessageBox(string caption)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Text == caption).ToList())
+                form.Close();
+        }
 
         static class NativeMethods
         {

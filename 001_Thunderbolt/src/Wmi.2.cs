@@ -1,8 +1,176 @@
 using System;
 using System.Management;
+using Thunderbolt.Model;
 
 namespace Thunderbolt
 {
+    /// <summary>
+    /// The calls the Windows Forms program makes to the Thunderbolt service: device decisions and
+    /// notifications, approved-device removal, settings, controller details, and the three service
+    /// events (topology change, service down, instability), each handed to its handler.
+    /// </summary>
+    public static class Wmi
+    {
+        public delegate void IncomingEventHandler();
+        private static IncomingEventHandler refreshLogicHandler = null;
+        private static IncomingEventHandler goDownLogicHandler = null;
+        private static IncomingEventHandler serviceInstableHandler = null;
+        private static ManagementEventWatcher[] watcher = new ManagementEventWatcher[WMIConsts.Events.MAX_EVENT_WATCHERS];
+
+        public static bool StartWMIEventsWatchers(IncomingEventHandler refreshHandler, IncomingEventHandler driversDownHandler,
+                                                  IncomingEventHandler instabilityHandler)
+        {
+            refreshLogicHandler = refreshHandler;
+            goDownLogicHandler = driversDownHandler;
+            serviceInstableHandler = instabilityHandler;
+            try
+            {
+                for (int i = 0; i < WMIConsts.Events.QueryString.Length; i++)
+                {
+                    watcher[i] = new ManagementEventWatcher(WMIConsts.TBTPath, WMIConsts.Events.QueryString[i]);
+                    watcher[i].EventArrived += new EventArrivedEventHandler(OnEventArrived);
+                    watcher[i].Start();
+                }
+            }
+            catch (ManagementException e)
+            {
+                Logger.Instance.WriteLog("Starting the WMI event watchers failed: " + e.Message);
+                return false;
+            }
+            return true;
+        }
+
+        private static void OnEventArrived(object sender, EventArrivedEventArgs e)
+        {
+            try
+            {
+                string className = e.NewEvent.ClassPath.ClassName;
+                if (className == WMIConsts.Events.RefreshEvent && refreshLogicHandler != null)
+                    refreshLogicHandler();
+                else if (className == WMIConsts.Events.ServiceDownEvent && goDownLogicHandler != null)
+                    goDownLogicHandler();
+                else if (className == WMIConsts.Events.InstabilityEvent && serviceInstableHandler != null)
+                    serviceInstableHandler();
+            }
+            catch (Exception exc)
+            {
+                Logger.Instance.WriteLog("Exception in Wmi::OnEventArrived() " + exc.ToString());
+            }
+        }
+
+        private static ManagementObject GetDeviceObject(string UUID)
+        {
+            return WMIUtils.GetObject(new ManagementScope(WMIConsts.TBTPath), WMIConsts.TBTPath, WMIConsts.Device.Path, UUID);
+        }
+
+        private static bool InvokeDeviceMethod(string UUID, string method, string field, uint value)
+        {
+            try
+            {
+                ManagementObject mo = GetDeviceObject(UUID);
+                if (mo == null)
+                    return false;
+                ManagementBaseObject inParams = mo.GetMethodParameters(method);
+                inParams[field] = value;
+                // A null out-parameters object means the call failed.
+                return mo.InvokeMethod(method, inParams, null) != null;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public static bool SetUserDecision(string UUID, ThunderBoltConnectionMode decision)
+        {
+            return InvokeDeviceMethod(UUID, WMIConsts.Device.Funcs.UserDecision, WMIConsts.Device.Funcs.UserDecisionFields.UserDecision, (uint)decision);
+        }
+
+        public static bool SetUserNotified(string UUID, int bitmap)
+        {
+            return InvokeDeviceMethod(UUID, WMIConsts.Device.Funcs.SetUserNotified, WMIConsts.Device.Funcs.SetUserNotifiedFields.UserNotifiedBitmap, (uint)bitmap);
+        }
+
+        public static bool DeleteACLEntry(string UUID)
+        {
+            try
+            {
+                ManagementObject mo = WMIUtils.GetObject(new ManagementScope(WMIConsts.TBTPath), WMIConsts.TBTPath, WMIConsts.ACLEntry.Path, UUID);
+                if (mo == null)
+                    return false;
+                mo.Delete();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The first TbtSettings instance, or null when there is none or the read fails.
+        /// </summary>
+        public static TbtSettings GetSettings()
+        {
+            try
+            {
+                foreach (ManagementObject mo in WMIUtils.GetClassInstances(WMIConsts.Settings.Path))
+                {
+                    return new TbtSettings()
+                    {
+                        CertifiedOnly = (bool)mo[WMIConsts.Settings.Fields.CertifiedOnly],
+                        OverrideFirstDepth = (bool)mo[WMIConsts.Settings.Fields.OverrideFirstDepth]
+                    };
+                }
+            }
+            catch
+            {
+            }
+            return null;
+        }
+
+        public static bool SetSettings(TbtSettings settings)
+        {
+            try
+            {
+                foreach (ManagementObject mo in WMIUtils.GetClassInstances(WMIConsts.Settings.Path))
+                {
+                    mo[WMIConsts.Settings.Fields.CertifiedOnly] = settings.CertifiedOnly;
+                    mo[WMIConsts.Settings.Fields.OverrideFirstDepth] = settings.OverrideFirstDepth;
+                    mo.Put();
+                    return true;
+                }
+            }
+            catch
+            {
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The first controller's details, or null when there is none or the read fails.
+        /// </summary>
+        public static TbtControllerDetails GetControllerDetails()
+        {
+            try
+            {
+                foreach (ManagementObject mo in WMIUtils.GetClassInstances(WMIConsts.ControllerDetails.Path))
+                {
+                    return new TbtControllerDetails()
+                    {
+                        FWVersion = (string)mo[WMIConsts.ControllerDetails.Fields.FWVersion],
+                        DriverVersion = (string)mo[WMIConsts.ControllerDetails.Fields.DriverVersion],
+                        SecurityLevel = (ThunderBoltSecurityLevel)(uint)mo[WMIConsts.ControllerDetails.Fields.SecurityLevel]
+                    };
+                }
+            }
+            catch
+            {
+            }
+            return null;
+        }
+    }
+
     public static class WMIUtils
     {
         public static readonly string SELECT_FROM = "SELECT * FROM ";

@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Threading;
 using System.Linq;
+using Thunderbolt.Model;
 
 namespace Thunderbolt
 {

@@ -23,6 +23,7 @@ using System.IO;
 using System.Security.Principal;
 using System.Security.AccessControl;
 using Thunderbolt.Resources;
+using Thunderbolt.Model;
 using System.ServiceProcess;
 using System.IO.Pipes;
 
