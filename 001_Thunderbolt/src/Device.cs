@@ -50,11 +50,13 @@ namespace Thunderbolt
         }
 
         /// <summary>
-        /// A device behind one the user rejected can still be approved; any other error stops it.
+        /// Only a device behind one the software rejected is out of the chain the user sees; a
+        /// device with an error of its own is shown with that error, and one behind a device the
+        /// user rejected can still be approved.
         /// </summary>
         public bool ApprovableDevice
         {
-            get { return Errors == 0 || Errors == DeviceError.BehindUserRejected; }
+            get { return (Errors & DeviceError.BehindSWReject) == 0; }
         }
 
         public bool IsApprovalRelevant

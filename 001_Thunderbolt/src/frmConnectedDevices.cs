@@ -141,6 +141,7 @@ namespace Thunderbolt
         /// ExpandTree.
         /// </summary>
         private List<bool> expanded = new List<bool>();
+        private bool loaded = false;
 
 
         /// <summary>
@@ -910,7 +911,8 @@ namespace Thunderbolt
             }
 
             // The first refresh runs on a worker thread, and its posted UI updates are processed
-            // once the form's message loop runs.
+            // once the form's message loop runs; posting needs the window handle to exist already.
+            CreateHandle();
             Thread refreshStart = new Thread(refresherThread);
             refreshStart.Start();
             Logger.Instance.WriteLog("Out of constructor of main UI form");
@@ -1587,6 +1589,11 @@ namespace Thunderbolt
         /// </summary>
         private void frmConnectedDevices_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again each time the window handle is recreated, as a change of
+            // ShowInTaskbar does; only the first Load acts.
+            if (loaded)
+                return;
+            loaded = true;
             Hide();
 
             // Positioning the Application
@@ -2160,6 +2167,9 @@ namespace Thunderbolt
         /// </summary>
         private Boolean GetMsgsFromNamedPipe()
         {
+            string pipename = LowLevelUtils.pipeName();
+            try
+            {
             PipeSecurity pipeSecurity = new PipeSecurity();
             SecurityIdentifier sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             pipeSecurity.AddAccessRule(
@@ -2174,9 +2184,6 @@ namespace Thunderbolt
                         System.Security.AccessControl.AccessControlType.Allow));
             }
             
-            string pipename = LowLevelUtils.pipeName();
-            try
-            {
                 // Up to 10 server instances, message mode and 512-byte buffers; the call blocks in
                 // WaitForConnection until a client arrives.
                 using (NamedPipeServerStream server = new NamedPipeServerStream(pipename,
