@@ -136,6 +136,10 @@ namespace Thunderbolt
         /// </summary>
         private void richTextBox1_SelectionChanged(object sender, EventArgs e)
         {
+            // Mono raises this event again for the selection set below; a selection already
+            // collapsed at 0 needs nothing.
+            if (richTextBox1.SelectionStart == 0 && richTextBox1.SelectionLength == 0)
+                return;
             richTextBox1.ReadOnly = true;
             richTextBox1.SelectionBackColor = Color.White;
             richTextBox1.SelectionStart = 0;
