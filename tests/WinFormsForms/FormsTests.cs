@@ -137,6 +137,42 @@ namespace Tests.WinFormsForms
         }
 
         [Fact]
+        public void ApprovingNoneOrNotAllAsksFirstAndNoKeepsTheWindow()
+        {
+            SetDevice(Dock, "DeviceState", 0);
+            Save();
+            frmApproveDevices form = ShowApproval(0);
+            Button ok = Find<Button>(form, "cmdOK");
+            Assert.Equal(StringTable.WARNING_NO_ANY_DEVICE_APPROVED, Answer(ok.PerformClick, "No"));
+            Assert.True(form.Visible);
+            Assert.Equal("0", Read("Device", Dock, "DeviceState"));
+
+            Find<ComboBox>(form, "cboTbtDev_0").SelectedIndex = 1;
+            Assert.Equal(StringTable.WARNING_NOT_ALL_DEVICES_APPROVED, Answer(ok.PerformClick, "Yes"));
+            Assert.Equal("1", Read("Device", Dock, "DeviceState"));
+            Assert.Equal("0", Read("Device", Disk, "DeviceState"));
+            Assert.False(form.Visible);
+        }
+
+        [Fact]
+        public void ChoosingAWarnedDeviceAsksAndNoResetsItsChoice()
+        {
+            SetDevice(Disk, "Warnings", 1);
+            Save();
+            frmApproveDevices form = ShowApproval(0);
+            ComboBox disk = Find<ComboBox>(form, "cboTbtDev_1");
+            Assert.Equal(StringTable.WARNING_NON_CERT_DEVICE_CONNECTION, Answer(() => disk.SelectedIndex = 1, "No"));
+            Assert.Equal(0, disk.SelectedIndex);
+
+            SetDevice(Disk, "Warnings", 2);
+            Save();
+            form = ShowApproval(0);
+            disk = Find<ComboBox>(form, "cboTbtDev_1");
+            Assert.Equal(StringTable.WARNING_NOT_FIRST_DEPTH_DEVICE_CONNECTION, Answer(() => disk.SelectedIndex = 1, "Yes"));
+            Assert.Equal(1, disk.SelectedIndex);
+        }
+
+        [Fact]
         public void ClosingApprovalWithoutOkMarksTheDevicesNotified()
         {
             Save();
