@@ -1127,7 +1127,7 @@ namespace Thunderbolt
                     {
                         if (depth == ((KeyValuePair<uint, Device>)childNode.Tag).Key)
                         {
-                            treeConnectedDevices.Nodes.Remove(childNode);
+                            childNode.Remove();
                             break;
                         }
                         else if (childNode.GetNodeCount(true) == 0)
@@ -1161,7 +1161,7 @@ namespace Thunderbolt
                         {
                             if (((KeyValuePair<uint, Device>)childNode.Tag).Value.Type == DeviceType.P2P)
                             {
-                                treeConnectedDevices.Nodes.Remove(childNode);
+                                childNode.Remove();
                                 return;
                             }
                         }
@@ -1189,7 +1189,7 @@ namespace Thunderbolt
                 {
                     TreeNode childNode = node.Nodes[0];
                     if (childNode != null)
-                        treeConnectedDevices.Nodes.Remove(childNode);
+                        childNode.Remove();
                 }
             }
         }
