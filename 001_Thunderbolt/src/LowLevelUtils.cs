@@ -49,13 +49,13 @@ namespace Thunderbolt
 
         public static void SetUacShield(ToolStripMenuItem menuItem)
         {
-            // Menu items get the small shield icon.
-            NativeMethods.SHSTOCKICONINFO icoInfo = GetUACIconResult(true);
             menuItem.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
             try
             {
-                // A failed conversion is logged and the item keeps whatever image it had; the
+                // Menu items get the small shield icon. A failed lookup (no shell to ask) or
+                // conversion is logged and the item keeps whatever image it had; the
                 // transparency setting below is applied either way.
+                NativeMethods.SHSTOCKICONINFO icoInfo = GetUACIconResult(true);
                 menuItem.Image = System.Drawing.Bitmap.FromHicon(icoInfo.hIcon);
             }
             catch
