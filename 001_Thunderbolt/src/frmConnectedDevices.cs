@@ -1826,6 +1826,7 @@ namespace Thunderbolt
         private void OpenPeerForm(string UUID)
         {
             // do refresh in case the peer arrived when we didn't expect it
+            DataStore.Me.UpdatePorts();
             foreach (Port port in DataStore.Me.GetPorts())
             {
                 if (P2PManager == null || P2PManager.IsDisposed)
