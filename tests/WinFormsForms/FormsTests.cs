@@ -19,6 +19,7 @@ namespace Tests.WinFormsForms
         const string Dock = "d3010000-0000-0000-0000-000000000001";
         const string Disk = "c7010000-0000-0000-0000-000000000002";
         const string Peer = "e1010000-0000-0000-0000-000000000003";
+        const string Lab = "e1010000-0000-0000-0000-000000000004";
         readonly string path = Path.GetTempFileName();
         readonly XDocument state = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceState.xml"));
 
@@ -37,10 +38,10 @@ namespace Tests.WinFormsForms
             AddAcl(Dock, "Contoso", "Dock D1", "");
         }
 
-        void AddDevice(string uuid, int depth, int mode, int notified, string vendor, string model, string computer)
+        void AddDevice(string uuid, int depth, int mode, int notified, string vendor, string model, string computer, int port = 0)
         {
             Tbt.Element("Events").AddBeforeSelf(new XElement("Device", new XAttribute("UUID", uuid), new XAttribute("ControllerId", ""),
-                new XAttribute("PortNum", computer == "" ? 0 : 1), new XAttribute("PositionInChain", depth + 1), new XAttribute("DeviceType", computer == "" ? 0 : 1),
+                new XAttribute("PortNum", port), new XAttribute("PositionInChain", depth + 1), new XAttribute("DeviceType", computer == "" ? 0 : 1),
                 new XAttribute("DeviceState", mode), new XAttribute("DevicePower", 0), new XAttribute("IsTunneled", mode != 0), new XAttribute("Errors", 0),
                 new XAttribute("Warnings", 0), new XAttribute("UserNotified", notified), new XAttribute("Vendor", vendor), new XAttribute("Model", model),
                 new XAttribute("ComputerName", computer)));
@@ -54,6 +55,7 @@ namespace Tests.WinFormsForms
 
         public void Dispose()
         {
+            Wmi.StartWMIEventsWatchers(null, null, null);
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 form.Dispose();
             File.Delete(path);
@@ -184,25 +186,27 @@ namespace Tests.WinFormsForms
         [Fact]
         public void PeerWindowOkWritesTheChosenModeAndCancelMarksNotified()
         {
-            AddDevice(Peer, 2, 0, 0, "", "", "OFFICE-PC");
+            AddDevice(Peer, 2, 0, 0, "", "", "OFFICE-PC", 1);
+            AddDevice(Lab, 2, 0, 1, "", "", "LAB-PC");
             Save();
-
             frmP2PManager form = new frmP2PManager();
             form.UpdateUI();
             form.Show();
-            Assert.Equal("OFFICE-PC", Find<TabControl>(form, "tabPeers").TabPages[Peer].Text);
+            Assert.Equal(new[] { "LAB-PC", "OFFICE-PC" }, Find<TabControl>(form, "tabPeers").TabPages.Cast<TabPage>().Select(t => t.Text));
             Find<Button>(form, "btnCancel").PerformClick();
             Assert.Equal("1", Read("Device", Peer, "UserNotified"));
             Assert.Equal("0", Read("Device", Peer, "DeviceState"));
 
-            form = new frmP2PManager();
-            form.UpdateUI();
-            form.Show();
-            form.SetTab(Peer);
-            ((RadioButton)Find<TabControl>(form, "tabPeers").SelectedTab.Controls[2]).Checked = true;
+            // PEER <uuid>, as the elevated instance is started: the window opens on that peer.
+            new frmConnectedDevices(new[] { "PEER", Peer }).Show();
+            form = Application.OpenForms.OfType<frmP2PManager>().Single(f => f.Visible);
+            TabPage page = Find<TabControl>(form, "tabPeers").SelectedTab;
+            Assert.Equal(Peer, page.Name);
+            ((RadioButton)page.Controls[2]).Checked = true;
             Find<Button>(form, "btnOK").PerformClick();
             Assert.Equal("2", Read("Device", Peer, "DeviceState"));
             Assert.Equal("OFFICE-PC", Read("AclEntry", Peer, "ComputerName"));
+            Assert.Equal("0", Read("Device", Lab, "DeviceState"));
         }
 
         [Fact]
