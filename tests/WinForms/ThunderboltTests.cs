@@ -38,10 +38,12 @@ namespace Tests.WinForms
             return path;
         }
 
-        // A main window made here stays in this process: the service events end with its test.
+        // A main window made here would stay in this process (and refuse Application.Exit): its events and forms end with its test.
         public void Dispose()
         {
             Wmi.StartWMIEventsWatchers(null, null, null);
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                form.Dispose();
         }
 
         static XElement Dev(string uuid, uint port, uint pos, string model, int state = 2, int errors = 0, int warnings = 0, int notified = 1, int type = 0)
