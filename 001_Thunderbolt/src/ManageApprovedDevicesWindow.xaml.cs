@@ -93,7 +93,7 @@ namespace Thunderbolt
                 }
             }
             OnPropertyChanged("AclEntriesDevices");
-            OnPropertyChanged("AclEntriesP2p");
+            OnPropertyChanged("AclEntriesP2P");
             OnPropertyChanged("IsRemoveAllEnabled");
             if (!firstUpdate)
             {

@@ -29,7 +29,7 @@ namespace System.Management
             get { return new ManagementPath(NamespacePath + ":" + ClassName); }
         }
 
-        public PropertyDataCollection Properties
+        internal PropertyDataCollection Properties
         {
             get
             {
@@ -176,10 +176,7 @@ namespace System.Management
                 {
                     case "boolean": this.value = Convert.ToBoolean(value, CultureInfo.InvariantCulture); break;
                     case "uint8": this.value = Convert.ToByte(value, CultureInfo.InvariantCulture); break;
-                    case "uint16": this.value = Convert.ToUInt16(value, CultureInfo.InvariantCulture); break;
                     case "uint32": this.value = Convert.ToUInt32(value, CultureInfo.InvariantCulture); break;
-                    case "sint32": this.value = Convert.ToInt32(value, CultureInfo.InvariantCulture); break;
-                    case "uint64": this.value = Convert.ToUInt64(value, CultureInfo.InvariantCulture); break;
                     default: this.value = Convert.ToString(value, CultureInfo.InvariantCulture); break;
                 }
             }
@@ -198,7 +195,6 @@ namespace System.Management
 
         public ManagementPath(string path)
         {
-            Path = path;
             int colon = path.IndexOf(':');
             NamespacePath = colon < 0 ? string.Empty : path.Substring(0, colon);
             string relative = path.Substring(colon + 1);
@@ -211,16 +207,9 @@ namespace System.Management
             }
         }
 
-        public string Path { get; }
-
         public string NamespacePath { get; }
 
         public string ClassName { get; }
-
-        public override string ToString()
-        {
-            return Path;
-        }
     }
 
     public class ManagementScope

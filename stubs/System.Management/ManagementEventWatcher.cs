@@ -54,14 +54,6 @@ namespace System.Management
             }
         }
 
-        public void Stop()
-        {
-            lock (started)
-            {
-                started.Remove(this);
-            }
-        }
-
         internal static void Raise(ManagementBaseObject e)
         {
             ManagementEventWatcher[] watchers;

@@ -1,6 +1,6 @@
 // Stand-in for System.Management (WMI client): instances got by path, written back, deleted and
-// their methods invoked; classes listing their instances; "SELECT * FROM Class [WHERE Prop = value
-// [AND ...]] [ORDER BY Prop]" queries. All read from and write to the state file (StateFile.cs).
+// their methods invoked; classes listing their instances; "SELECT * FROM Class" queries. All read
+// from and write to the state file (StateFile.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -84,17 +84,13 @@ namespace System.Management
 
     public class ManagementClass : ManagementObject
     {
-        public ManagementClass(string path) : this(null, new ManagementPath(path), null)
-        {
-        }
-
         public ManagementClass(ManagementScope scope, ManagementPath path, ObjectGetOptions options) : base(scope, path, options)
         {
         }
 
         public ManagementObjectCollection GetInstances()
         {
-            return ManagementObjectSearcher.Select(NamespacePath, ClassName, null, null);
+            return ManagementObjectSearcher.Select(NamespacePath, ClassName);
         }
     }
 
@@ -129,34 +125,23 @@ namespace System.Management
             QueryString = query;
         }
 
-        public string QueryString { get; set; }
+        public string QueryString { get; }
     }
 
     public class SelectQuery : ObjectQuery
     {
-        // Either a whole query or the name of a class.
-        public SelectQuery(string queryOrClassName)
-            : base(queryOrClassName.TrimStart().StartsWith("select", StringComparison.OrdinalIgnoreCase) ? queryOrClassName : "SELECT * FROM " + queryOrClassName)
-        {
-        }
-
-        public SelectQuery(string className, string condition) : base("SELECT * FROM " + className + " WHERE " + condition)
+        public SelectQuery(string query) : base(query)
         {
         }
     }
 
     public class ManagementObjectSearcher : IDisposable
     {
-        private static readonly Regex query = new Regex(@"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(.+?))?(?:\s+ORDER\s+BY\s+(\w+))?\s*$", RegexOptions.IgnoreCase);
-        private static readonly Regex condition = new Regex(@"^\s*(\w+)\s*=\s*(?:'((?:[^'\\]|\\.)*)'|(\S+))\s*$");
+        private static readonly Regex query = new Regex(@"^\s*SELECT\s+\*\s+FROM\s+(\w+)\s*$", RegexOptions.IgnoreCase);
         private readonly string scope;
         private readonly string queryString;
 
-        public ManagementObjectSearcher(string queryString) : this(ManagementObject.DefaultNamespace, queryString)
-        {
-        }
-
-        public ManagementObjectSearcher(ObjectQuery query) : this(query.QueryString)
+        public ManagementObjectSearcher(ObjectQuery query) : this(ManagementObject.DefaultNamespace, query.QueryString)
         {
         }
 
@@ -175,31 +160,13 @@ namespace System.Management
             {
                 throw new ManagementException("Invalid query: " + queryString);
             }
-            return Select(scope, m.Groups[1].Value, m.Groups[2].Success ? m.Groups[2].Value : null, m.Groups[3].Success ? m.Groups[3].Value : null);
+            return Select(scope, m.Groups[1].Value);
         }
 
-        internal static ManagementObjectCollection Select(string namespacePath, string className, string where, string orderBy)
+        internal static ManagementObjectCollection Select(string namespacePath, string className)
         {
             XElement ns = ManagementBaseObject.Namespace(StateFile.Load(), namespacePath);
-            IEnumerable<ManagementObject> found = ManagementBaseObject.Instances(ns, className).Select(e => new ManagementObject(namespacePath, ns, e)).ToList();
-            if (where != null)
-            {
-                foreach (string part in Regex.Split(where, @"\s+AND\s+", RegexOptions.IgnoreCase))
-                {
-                    Match c = condition.Match(part);
-                    if (!c.Success)
-                    {
-                        throw new ManagementException("Invalid query: " + where);
-                    }
-                    string value = c.Groups[2].Success ? Regex.Replace(c.Groups[2].Value, @"\\(.)", "$1") : c.Groups[3].Value;
-                    found = found.Where(o => StateFile.Eq(PropertyData.Text(o[c.Groups[1].Value]), value));
-                }
-            }
-            if (orderBy != null)
-            {
-                found = found.OrderBy(o => o[orderBy]);
-            }
-            return new ManagementObjectCollection(found.ToList());
+            return new ManagementObjectCollection(ManagementBaseObject.Instances(ns, className).Select(e => new ManagementObject(namespacePath, ns, e)).ToList());
         }
 
         public void Dispose()

@@ -11,7 +11,6 @@ namespace System.ServiceProcess
     public enum ServiceControllerStatus
     {
         Stopped = 1,
-        StartPending = 2,
         Running = 4,
     }
 
@@ -23,11 +22,6 @@ namespace System.ServiceProcess
         public ServiceController(string name)
         {
             this.name = name;
-        }
-
-        public string ServiceName
-        {
-            get { return (string)Find(StateFile.Load()).Attribute("Name"); }
         }
 
         public string DisplayName

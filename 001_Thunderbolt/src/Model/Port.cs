@@ -90,6 +90,7 @@ namespace Thunderbolt.Model
             var devices = DataStore.Me.Devices.Where(device => device.Port == this).ToList();
             foreach (var device in Devices.Except(devices).ToList())
             {
+                device.PropertyChanged -= OnDeviceUpdated;
                 Devices.Remove(device);
             }
             for (int i = 0; i < devices.Count; i++)
@@ -97,7 +98,20 @@ namespace Thunderbolt.Model
                 if (!Devices.Contains(devices[i]))
                 {
                     Devices.Insert(i, devices[i]);
+                    devices[i].PropertyChanged += OnDeviceUpdated;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Device.DoneUpdating raises a change of every property (""): the device was updated in
+        /// place, so its errors may have changed and the approvable view filters again.
+        /// </summary>
+        private void OnDeviceUpdated(object sender, PropertyChangedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(e.PropertyName))
+            {
+                ApprovableDevices.Refresh();
             }
         }
 
