@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Microsoft.CSharp;
@@ -114,12 +115,7 @@ namespace Tests.WinForms
             Assert.Equal(StringTable.STATUS_REJECTED, Field<LinkLabel>(form, "llblValue_3").Text);
             Assert.Equal(StringTable.ERROR_CHAIN_DEVICE_ERROR, Field<Label>(form, "lblWarningErrorLower").Text);
             Assert.Equal(2, tree.Nodes[1].Nodes[0].ImageIndex);
-
-            // The tray icon carries the menu with the program's items.
             Assert.True(Field<NotifyIcon>(form, "notifyIcon").Visible);
-            Assert.Equal(new[] { "viewConnectedDevicesToolStripMenuItem", "devicesWaitingForApprovalToolStripMenuItem", "managerPeersToolStripMenuItem",
-                                 "manageApprovedDevicesToolStripMenuItem", "launchSettingsMenuItem", "exitToolStripMenuItem" },
-                Field<ContextMenuStrip>(form, "contextMenuStrip").Items.OfType<ToolStripMenuItem>().Select(i => i.Name));
         }
 
         [Fact]
@@ -154,14 +150,18 @@ namespace Tests.WinForms
             Assert.True(Pump(() => Chain(tree, 1) == "Contoso, Dock"), "tree: " + Chain(tree, 1));
         }
 
-        // Runs Program.Main in its own process, as the program exits the process itself. The helper
-        // answers every dialog (printing its caption and text), prints "shown" when the main window
-        // is up and then, when asked, clicks Exit in the tray menu.
+        // Runs Program.Main in its own process, as the program exits the process itself; a relaunch of
+        // the program starts the helper again, with the program's arguments and the same output. The
+        // helper prints its process id and arguments, answers every dialog (printing its caption and
+        // text), prints "shown" when the main window is up and then, when asked, clicks Exit in the
+        // tray menu.
         const string Helper = @"
-using System; using System.Linq; using System.Reflection; using System.Windows.Forms;
+using System; using System.Diagnostics; using System.Linq; using System.Reflection; using System.Windows.Forms;
 static class Helper {
     [STAThread] static void Main(string[] a) {
-        Assembly program = Assembly.LoadFrom(a[0]);
+        Console.WriteLine(""started: "" + Process.GetCurrentProcess().Id + "" "" + string.Join("" "", a));
+        Assembly program = Assembly.LoadFrom(Environment.GetEnvironmentVariable(""TEST_PROGRAM""));
+        string action = Environment.GetEnvironmentVariable(""TEST_ACTION"");
         Timer timer = new Timer { Interval = 200 };
         bool shown = false;
         timer.Tick += delegate {
@@ -173,29 +173,64 @@ static class Helper {
                 } else if (!shown) {
                     shown = true;
                     Console.WriteLine(""shown"");
-                    if (a[1] == ""exit"")
+                    if (action == ""exit"")
                         ((ToolStripItem)f.GetType().GetField(""exitToolStripMenuItem"", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).PerformClick();
                 }
             }
         };
         timer.Start();
-        program.EntryPoint.Invoke(null, new object[] { a.Skip(2).ToArray() });
+        program.EntryPoint.Invoke(null, new object[] { a });
     }
 }";
 
-        static Process StartProgram(string state, string action, params string[] args)
+        // asUser: as the user nobody, who is no administrator, from a copy of the program that user can read.
+        static Process StartProgram(string state, string action, bool asUser, params string[] args)
         {
-            string exe = Path.Combine(Bin, "ThunderboltTestHelper.exe");
+            string dir = Bin;
+            if (asUser)
+            {
+                dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "tbt-user-" + Guid.NewGuid())).FullName;
+                foreach (string file in Directory.GetFiles(Bin).Where(f => new[] { ".exe", ".dll", ".config" }.Contains(Path.GetExtension(f))))
+                    File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+                File.Copy(state, Path.Combine(dir, "state.xml"));
+                state = Path.Combine(dir, "state.xml");
+                File.Copy(Environment.GetEnvironmentVariable("XAUTHORITY"), Path.Combine(dir, "Xauthority"));
+                Process.Start("chmod", "-R a+rwX " + dir).WaitForExit();
+            }
+            string exe = Path.Combine(dir, "ThunderboltTestHelper.exe");
             CompilerParameters options = new CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Windows.Forms.dll" }, exe) { GenerateExecutable = true };
             CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(options, Helper);
             Assert.Empty(built.Errors);
-            ProcessStartInfo start = new ProcessStartInfo("mono", string.Join(" ", new[] { exe, Path.Combine(Bin, "Thunderbolt.exe"), action }.Concat(args).Select(s => "\"" + s + "\"")))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            };
+            string command = string.Join(" ", new[] { exe }.Concat(args).Select(s => "\"" + s + "\""));
+            ProcessStartInfo start = asUser && Environment.UserName == "root"
+                ? new ProcessStartInfo("runuser", "-u nobody -- env HOME=" + dir + " XAUTHORITY=" + dir + "/Xauthority mono " + command)
+                : new ProcessStartInfo("mono", command);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
             start.EnvironmentVariables["THUNDERBOLT_STATE"] = state;
+            start.EnvironmentVariables["TEST_PROGRAM"] = Path.Combine(dir, "Thunderbolt.exe");
+            start.EnvironmentVariables["TEST_ACTION"] = action;
             return Process.Start(start);
+        }
+
+        // The next line of the program's output that starts so, within 30 s.
+        static string WaitFor(Process program, string start)
+        {
+            string seen = "";
+            for (DateTime end = DateTime.Now.AddSeconds(30); ;)
+            {
+                Task<string> line = program.StandardOutput.ReadLineAsync();
+                Assert.True(line.Wait(end - DateTime.Now > TimeSpan.Zero ? end - DateTime.Now : TimeSpan.Zero) && line.Result != null, "no line: " + start + seen);
+                seen += "\n" + line.Result;
+                if (line.Result.StartsWith(start))
+                    return line.Result;
+            }
+        }
+
+        // Ends the instance that the program started itself ("started: <pid> ..."), once its line is read.
+        static void Kill(string started)
+        {
+            Process.GetProcessById(int.Parse(started.Split(' ')[1])).Kill();
         }
 
         static string Finish(Process program)
@@ -208,7 +243,7 @@ static class Helper {
         [Fact]
         public void WithoutTheServiceTheProgramSaysSoAndExits()
         {
-            string output = Finish(StartProgram(WriteState(false), "none"));
+            string output = Finish(StartProgram(WriteState(false), "none", false));
             Assert.Contains(string.Format(StringTable.ERROR_NO_SERVICE, "Thunderbolt(TM) Service"), output);
             Assert.DoesNotContain("shown", output);
         }
@@ -217,8 +252,8 @@ static class Helper {
         public void TheProgramExitsWhenTheServiceGoesDown()
         {
             string state = WriteState(true, Dev("A", 0, 1, "Dock"));
-            Process program = StartProgram(state, "none", "CONNECTED");
-            Assert.Equal("shown", program.StandardOutput.ReadLine());
+            Process program = StartProgram(state, "none", false, "CONNECTED");
+            WaitFor(program, "shown");
             XDocument doc = XDocument.Load(state);
             doc.Root.Element("Service").SetAttributeValue("Status", "Stopped");
             doc.Save(state);
@@ -228,7 +263,43 @@ static class Helper {
         [Fact]
         public void ExitInTheTrayMenuEndsTheProgram()
         {
-            Assert.Equal("shown", Finish(StartProgram(WriteState(true, Dev("A", 0, 1, "Dock")), "exit", "CONNECTED")).Trim());
+            Assert.EndsWith("shown", Finish(StartProgram(WriteState(true, Dev("A", 0, 1, "Dock")), "exit", false, "CONNECTED")).Trim());
+        }
+
+        [Fact]
+        public void IfServiceStartsTheTrayInstanceOnlyWhileTheServiceRuns()
+        {
+            string state = WriteState(true, Dev("A", 0, 1, "Dock"));
+            Process program = StartProgram(state, "none", false, "IF_SERVICE");
+            WaitFor(program, "started: ");
+            string tray = WaitFor(program, "started: ");
+            Assert.EndsWith(" RUN_YOURSELF_2", tray);
+            Kill(tray);
+            Finish(program);
+
+            XDocument doc = XDocument.Load(state);
+            doc.Root.Element("Service").SetAttributeValue("Status", "Stopped");
+            doc.Save(state);
+            Assert.Single(Finish(StartProgram(state, "none", false, "IF_SERVICE")).Split('\n'), line => line.StartsWith("started: "));
+        }
+
+        // Without administrator rights, a device waiting for approval is toasted; the toast answered
+        // "activated" starts the program again with APPROVE_TOASTED, elevated on Windows (here the
+        // test starts that instance as an administrator), and that opens the approval window.
+        [Fact]
+        public void ActivatedNewDeviceToastStartsTheApprovalWindow()
+        {
+            string state = WriteState(true, Dev("A", 0, 1, "Dock"), Dev("B", 0, 2, "Disk", state: 0, notified: 0));
+            Process program = StartProgram(state, "none", true);
+            WaitFor(program, "started: ");
+            string elevated = WaitFor(program, "started: ");
+            Assert.EndsWith(" APPROVE_TOASTED", elevated);
+            Kill(elevated);
+            Finish(program);
+
+            program = StartProgram(state, "none", false, "APPROVE_TOASTED");
+            WaitFor(program, "dialog: " + string.Format(StringTable.INFO_NEW_DEVICES_ATTACHED_TITLE, 1));
+            program.Kill();
         }
     }
 

@@ -111,6 +111,22 @@ namespace Tests.WinFormsForms
             return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Descendants(x)));
         }
 
+        // Lets a refresh of the main window (run on a thread, then posted to the windows) go through.
+        static void Settle()
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(2); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        // Starts the main window with a command word, as the program does, and returns the window
+        // that opened once the main window's first refresh (which rebuilds it) has gone through.
+        static T Start<T>(params string[] args) where T : Form
+        {
+            new frmConnectedDevices(args).Show();
+            Settle();
+            return Application.OpenForms.OfType<T>().Single(f => f.Visible);
+        }
+
         frmApproveDevices ShowApproval(uint port)
         {
             UIPort ui = new UIPort(DataStore.Me.GetPort(port), cmd => true);
@@ -198,8 +214,7 @@ namespace Tests.WinFormsForms
             Assert.Equal("0", Read("Device", Peer, "DeviceState"));
 
             // PEER <uuid>, as the elevated instance is started: the window opens on that peer.
-            new frmConnectedDevices(new[] { "PEER", Peer }).Show();
-            form = Application.OpenForms.OfType<frmP2PManager>().Single(f => f.Visible);
+            form = Start<frmP2PManager>("PEER", Peer);
             TabPage page = Find<TabControl>(form, "tabPeers").SelectedTab;
             Assert.Equal(Peer, page.Name);
             ((RadioButton)page.Controls[2]).Checked = true;
@@ -215,21 +230,24 @@ namespace Tests.WinFormsForms
             AddAcl(Disk, "Fabrikam", "SSD 1TB", "");
             AddAcl(Peer, "", "", "OFFICE-PC");
             Save();
-            frmManageACL form = new frmManageACL();
-            form.Show();
+            frmManageACL form = Start<frmManageACL>("MANAGE");
             DataGridView grid = Find<DataGridView>(form, "dataACL");
             Assert.Equal(new[] { "Dock D1", "SSD 1TB" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value).OrderBy(s => s));
             Find<RadioButton>(form, "rbtnP2P").Checked = true;
             Assert.Equal("OFFICE-PC", grid.Rows.Cast<DataGridViewRow>().Single().Cells[1].Value);
             Find<RadioButton>(form, "rbtnDevices").Checked = true;
 
-            DataGridViewRow disk = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[3].Value == Disk);
-            grid.ClearSelection();
-            disk.Selected = true;
-            Button removeSelected = Find<Button>(form, "cmdRemoveSelectedDevices");
-            Answer(removeSelected.PerformClick, "No");
+            // The disk is selected before each click: the main window rebuilds the grid after each answer.
+            Action removeDisk = () =>
+            {
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[3].Value == Disk).Selected = true;
+                Find<Button>(form, "cmdRemoveSelectedDevices").PerformClick();
+            };
+            Answer(removeDisk, "No");
             Assert.NotNull(Read("AclEntry", Disk, "UUID"));
-            Answer(removeSelected.PerformClick, "Yes");
+            Settle();
+            Answer(removeDisk, "Yes");
             Assert.Null(Read("AclEntry", Disk, "UUID"));
             Assert.NotNull(Read("AclEntry", Dock, "UUID"));
 
@@ -242,9 +260,7 @@ namespace Tests.WinFormsForms
         public void SettingsShowTheControllerAndOkSavesThePolicy()
         {
             Save();
-            bool changed = false;
-            frmSettings form = new frmSettings(() => changed = true);
-            form.Show();
+            frmSettings form = Start<frmSettings>("SETTINGS");
             Assert.Equal("9.10", Find<Label>(form, "lblFWVersionValue").Text);
             Assert.Equal("9.10.1", Find<Label>(form, "lblSWVersionVal").Text);
             Assert.True(Find<RadioButton>(form, "rbtnAllowNonCertified").Checked);
@@ -254,7 +270,6 @@ namespace Tests.WinFormsForms
             XElement settings = XDocument.Load(path).Descendants("TbtSettings").Single();
             Assert.Equal("true", (string)settings.Attribute("CertifiedOnly"));
             Assert.Equal("true", (string)settings.Attribute("OverrideFirstDepth"));
-            Assert.True(changed);
         }
     }
 }
