@@ -151,7 +151,7 @@ namespace Thunderbolt
         /// </summary>
         private void OnTimedEvent(object source, ElapsedEventArgs e)
         {
-            isServiceStable = false;
+            isServiceStable = true;
         }
         /// <summary>
         /// Only a call made while isServiceStable is true has any effect: it clears the flag and
@@ -289,6 +289,7 @@ namespace Thunderbolt
                 if (WindowsIdentity.GetCurrent().IsGuest)
                 {
                     MessageBox.Show(string.Format(StringTable.GUEST_NEEDS_ADMIN, System.Windows.Forms.Application.ExecutablePath), StringTable.ERROR_CANNOT_RUN_APP_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    Shutdown();
                     return;
                 }
 

@@ -136,6 +136,7 @@ namespace Thunderbolt
             if (this.Port == null || this.Port.GetLastApprovableEpDevice() == null)
             {
                 this.Close();
+                return;
             }
 
             if (e.OldStartingIndex <= this._warningIndex && e.OldStartingIndex >= 0 && this._messageBoxEx != null)

@@ -20,17 +20,38 @@ namespace Thunderbolt
     {
         /// <summary>
         /// Converts the icon to a Bitmap, takes a GDI bitmap handle from it, then copies that
-        /// handle into a WPF BitmapSource; the empty rectangle keeps the whole image.
+        /// handle into a WPF BitmapSource; the empty rectangle keeps the whole image. The Bitmap
+        /// and the handle are released once copied.
         /// </summary>
         public static System.Windows.Media.ImageSource GetSystemIconAsImage(System.Drawing.Icon icon)
         {
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(icon.ToBitmap().GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            using (System.Drawing.Bitmap bitmap = icon.ToBitmap())
+            {
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    NativeMethods.DeleteObject(hBitmap);
+                }
+            }
         }
 
         public static System.Windows.Media.ImageSource GetUacImageSource()
         {
-            // Uses the large shield icon, because small is passed as false.
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(GetUACIconResult(false).hIcon, System.Windows.Int32Rect.Empty, null);
+            // Uses the large shield icon, because small is passed as false. The shell's icon is
+            // destroyed once copied.
+            IntPtr hIcon = GetUACIconResult(false).hIcon;
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(hIcon, System.Windows.Int32Rect.Empty, null);
+            }
+            finally
+            {
+                NativeMethods.DestroyIcon(hIcon);
+            }
         }
 
         private static NativeMethods.SHSTOCKICONINFO GetUACIconResult(bool small)
@@ -57,6 +78,7 @@ namespace Thunderbolt
                 // transparency setting below is applied either way.
                 NativeMethods.SHSTOCKICONINFO icoInfo = GetUACIconResult(true);
                 menuItem.Image = System.Drawing.Bitmap.FromHicon(icoInfo.hIcon);
+                NativeMethods.DestroyIcon(icoInfo.hIcon);
             }
             catch
             {
@@ -131,6 +153,12 @@ namespace Thunderbolt
 
             [DllImport("Shell32.dll", SetLastError = false)]
             internal static extern int SHGetStockIconInfo(SHSTOCKICONID siid, SHGSI uFlags, ref SHSTOCKICONINFO psii);
+
+            [DllImport("user32")]
+            internal static extern bool DestroyIcon(IntPtr hIcon);
+
+            [DllImport("gdi32")]
+            internal static extern bool DeleteObject(IntPtr hObject);
 
             [Flags]
             internal enum SHGSI : uint

@@ -31,6 +31,7 @@ namespace Thunderbolt
             AclEntriesDevices = new ObservableCollection<ACLEntry>();
             AclEntriesP2P = new ObservableCollection<ACLEntry>();
             AclEntriesAll.CollectionChanged += aclEntrieAll_CollectionChanged;
+            Closed += (sender, e) => AclEntriesAll.CollectionChanged -= aclEntrieAll_CollectionChanged;
             DevicesListBox.SelectionChanged += DevicesListBox_SelectionChanged;
             ComputerListBox.SelectionChanged += ComputerListBox_SelectionChanged;
             ShowGrid();

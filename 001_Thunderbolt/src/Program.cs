@@ -34,9 +34,9 @@ namespace Thunderbolt
                 // Connect to the named pipe
                 using (NamedPipeClientStream pipeClient = new NamedPipeClientStream(LowLevelUtils.pipeName()))
                 {
-                    // Connect with no timeout waits until the running instance's pipe server
-                    // accepts. Any failure is only logged.
-                    pipeClient.Connect();
+                    // Connect waits at most five seconds for the running instance's pipe server
+                    // to accept. Any failure is only logged.
+                    pipeClient.Connect(5000);
 
                     // Send the message to main process
                     using (StreamWriter sw = new StreamWriter(pipeClient))
@@ -90,7 +90,17 @@ namespace Thunderbolt
                     // WaitOne(0) tests the mutex without waiting. When another instance holds it,
                     // only a launch with no arguments or with RUN_YOURSELF_2 notifies that
                     // instance and exits. Any other argument still goes on to run the form.
-                    if (!mutex.WaitOne(0, false))
+                    bool owned;
+                    try
+                    {
+                        owned = mutex.WaitOne(0, false);
+                    }
+                    catch (AbandonedMutexException)
+                    {
+                        // The last owner ended without releasing it; it is this instance's now.
+                        owned = true;
+                    }
+                    if (!owned)
                     {
                         if (args.Length == 0 || args[0] == "RUN_YOURSELF_2")
                         {

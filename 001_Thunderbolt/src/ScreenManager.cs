@@ -276,7 +276,7 @@ namespace Thunderbolt
         {
             Rect r = SystemParameters.WorkArea;
 
-            if (this.LastTop < 0)
+            if (this.LastLeft < 0)
             {
                 this.LastLeft = r.Right / 2 - window.Width / 2 - this.rightStep;
             }

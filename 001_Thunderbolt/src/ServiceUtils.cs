@@ -26,13 +26,16 @@ namespace Thunderbolt
             return ServiceUtils.IsServiceExists(SERVICE_NAME);
         }
         /// <summary>
-        /// Returns false only if constructing the controller throws.
+        /// Returns false when the service is not installed: reading its status throws then.
         /// </summary>
         public static bool IsServiceExists(string serviceName)
         {
             try
             {
-                ServiceController service = ServiceUtils.GetServiceController(serviceName);
+                using (ServiceController service = ServiceUtils.GetServiceController(serviceName))
+                {
+                    ServiceControllerStatus status = service.Status;
+                }
 
                 return true;
             }
@@ -50,9 +53,10 @@ namespace Thunderbolt
         {
             try
             {
-                ServiceController service = ServiceUtils.GetServiceController(serviceName);
-
-                return (service.Status == ServiceControllerStatus.Running);
+                using (ServiceController service = ServiceUtils.GetServiceController(serviceName))
+                {
+                    return (service.Status == ServiceControllerStatus.Running);
+                }
             }
             catch 
             {
@@ -68,11 +72,13 @@ namespace Thunderbolt
         {
             try
             {
-                ServiceController serviceCont = ServiceUtils.GetServiceController(serviceName);
-                serviceCont.Start();
-                // WaitForStatus throws after one second if the service has not reached Running.
-                // The catch below turns that into false, so a slow start counts as failure.
-                serviceCont.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(TICKS_IN_SECOND));
+                using (ServiceController serviceCont = ServiceUtils.GetServiceController(serviceName))
+                {
+                    serviceCont.Start();
+                    // WaitForStatus throws after one second if the service has not reached Running.
+                    // The catch below turns that into false, so a slow start counts as failure.
+                    serviceCont.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(TICKS_IN_SECOND));
+                }
 
                 return true;
             }

@@ -26,8 +26,8 @@ namespace Thunderbolt
             NotifyIcon.BalloonTipTitle = StringTable.TRAY_ICON_TEXT;
             NotifyIcon.BalloonTipText = StringTable.TRAY_ICON_TEXT;
             NotifyIcon.Text = StringTable.TRAY_ICON_TEXT;
-            NotifyIcon.ShowBalloonTip(3000);
             NotifyIcon.Visible = true;
+            NotifyIcon.ShowBalloonTip(3000);
 
             NotifyIcon.DoubleClick += notifyIcon_DoubleClick;
 
@@ -220,6 +220,7 @@ namespace Thunderbolt
                     contextMenu.Dispose();
                 }
                 RemoveNotifyIcon();
+                RemoveDisabledIcon();
             };
 
             return contextMenu;

@@ -57,7 +57,17 @@ namespace Thunderbolt
 
         public bool Acquire(int timeout = 0)
         {
-            if (tbtProcessMutex.WaitOne(timeout, false))
+            bool acquired;
+            try
+            {
+                acquired = tbtProcessMutex.WaitOne(timeout, false);
+            }
+            catch (AbandonedMutexException)
+            {
+                // The previous owner ended without releasing the mutex; ownership is still granted.
+                acquired = true;
+            }
+            if (acquired)
             {
                 HaveAppMutex = true;
                 return true;
@@ -122,7 +132,7 @@ namespace Thunderbolt
         /// Runs on a thread-pool thread, so subscribers to AnotherAppInstanceEvent must move to the
         /// UI thread themselves, as App does. ReadLine returns null once the client closes its end,
         /// which ends the loop. The instance is then closed and a new one begins waiting, even
-        /// after a connection that sent nothing.
+        /// after a connection that sent nothing or whose read failed.
         /// </summary>
         void connectionCallback(IAsyncResult ar)
         {
@@ -161,11 +171,14 @@ namespace Thunderbolt
             catch (Exception e)
             {
                 EtwLogger.Log.ErrorTrace("Named pipe server error on connection callback: " + e.Message, e.StackTrace);
+                (ar.AsyncState as NamedPipeServerStream)?.Close();
+                StartNamedPipeServer();
             }
         }
 
         /// <summary>
-        /// Connect is called with no timeout, so it waits until a server instance is available.
+        /// Connect waits at most five seconds for a server instance; a timeout is logged like
+        /// other errors.
         /// Disposing the writer closes the pipe, which ends the server's read loop for this client.
         /// Errors are logged, not thrown.
         /// </summary>
@@ -175,7 +188,7 @@ namespace Thunderbolt
             {
                 using (var pipeClient = new NamedPipeClientStream(pipeName()))
                 {
-                    pipeClient.Connect();
+                    pipeClient.Connect(5000);
 
                     using (var sw = new StreamWriter(pipeClient))
                     {

@@ -58,6 +58,7 @@ namespace Thunderbolt
             this.DockDeviceError = oldDevice.DockDeviceError;
             this.GpuDevice = ( this.DeviceType & ThunderBoltDeviceType.GpuDevice ) != 0 ? true : false;
             this.GpuDeviceError = oldDevice.GpuDeviceError;
+            this.NonFirstDeviceWarning = oldDevice.NonFirstDeviceWarning;
             this.GpuDevice = ( this.DeviceType & ThunderBoltDeviceType.GpuDevice ) != 0 ? true : false;
             this.RejectedByFwDevice = ( this.DeviceType & ThunderBoltDeviceType.RejectedFw ) != 0 ? true : false;
 

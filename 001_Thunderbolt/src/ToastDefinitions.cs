@@ -16,7 +16,7 @@ namespace Thunderbolt
       LaunchingOk = 0,
       LaunchingErrBadAction,
       LaunchingErrNoResponse,
-      LaunchingErrGeneral = 199,
+      LaunchingErrGeneral = 99,
       StageProxy = 100,
       ProxyErrGeneral = 199,
       StageToast = 200,

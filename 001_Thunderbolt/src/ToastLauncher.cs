@@ -76,17 +76,25 @@ namespace Thunderbolt
           theProc.Exited += myExitFunctionCaller;
         }
         theProc.Start();
+        if (!shouldCallBack)
+        {
+          theProc.Dispose();
+        }
         ret = ToastDefinitions.TPStatus.Ok;
       }
       catch (Exception)
       {
+        theProc.Dispose();
         ret = ToastDefinitions.TPStatus.LaunchingErrGeneral;
       }
       return ret;
     }
     private void myExitFunctionCaller(object sender, EventArgs e)
     {
-      int ret = theProc.ExitCode;
+      Process proc = (Process)sender;
+      proc.Exited -= myExitFunctionCaller;
+      int ret = proc.ExitCode;
+      proc.Dispose();
       onResult(ret);
     }
   }

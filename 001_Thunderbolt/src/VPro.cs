@@ -21,6 +21,7 @@ namespace Thunderbolt
       DockDeviceError          = oldDevice.DockDeviceError;
       GpuDevice                = (DeviceType & ThunderBoltDeviceType.GpuDevice) != 0 ? true : false;
       GpuDeviceError           = oldDevice.GpuDeviceError;
+      NonFirstDeviceWarning    = oldDevice.NonFirstDeviceWarning;
       GpuDevice                = (DeviceType & ThunderBoltDeviceType.GpuDevice) != 0 ? true : false;
       RejectedByFwDevice       = (DeviceType & ThunderBoltDeviceType.RejectedFw) != 0 ? true : false;
       DeviceAccessLevel        = oldDevice.DeviceAccessLevel;

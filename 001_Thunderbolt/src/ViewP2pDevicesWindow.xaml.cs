@@ -61,6 +61,7 @@ namespace Thunderbolt
 
         private void OnWindowClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            P2pDevices.CollectionChanged -= OnDevicesChanged;
             if (!(System.Windows.Application.Current as App).IsServiceGoingDown)
             {
                 UpdateUserNotified();

@@ -70,7 +70,7 @@ namespace Thunderbolt
             TbtServiceManager serviceManager = new TbtServiceManager();
             if (serviceManager.IsServiceExists() && serviceManager.StartService())
             {
-                foreach (Settings settings in SettingsList)
+                foreach (Settings settings in SettingsList ?? Enumerable.Empty<Settings>())
                 {
                     Settings newSettings = new Settings();
                     newSettings.P2PAddsIcon = P2PHasIcon;

@@ -179,9 +179,11 @@ namespace Thunderbolt
 
         public static ManagementObjectCollection GetClassInstances(string path)
         {
-            ManagementClass managementClass = GetManagementClass(path);
-            ManagementObjectCollection instances = managementClass.GetInstances();
-            return instances;
+            using (ManagementClass managementClass = GetManagementClass(path))
+            {
+                ManagementObjectCollection instances = managementClass.GetInstances();
+                return instances;
+            }
         }
 
         public static ManagementClass GetManagementClass(string classPath)
@@ -196,11 +198,9 @@ namespace Thunderbolt
         {
             try
             {
-                using (ManagementObject mo = new ManagementObject(scope, new ManagementPath(fullPath + ":" + obj + ".UUID='" + instanceID + "'"), null))
-                {
-                    mo.Get();
-                    return mo;
-                }
+                ManagementObject mo = new ManagementObject(scope, new ManagementPath(fullPath + ":" + obj + ".UUID='" + instanceID + "'"), null);
+                mo.Get();
+                return mo;
             }
             catch
             {
@@ -224,6 +224,10 @@ namespace Thunderbolt
                 error = e.ToString();
                 count = -1;
             }
+            finally
+            {
+                searcher.Dispose();
+            }
             return result;
         }
 
@@ -238,11 +242,9 @@ namespace Thunderbolt
                 sort = string.Empty;
             }
 
-            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMIConsts.TBTPath, GetWMIString(obj, query, sort)))
-            {
-                searcher.Options.Timeout = new TimeSpan(0, 0, timeoutInSeconds);
-                return searcher;
-            }
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMIConsts.TBTPath, GetWMIString(obj, query, sort));
+            searcher.Options.Timeout = new TimeSpan(0, 0, timeoutInSeconds);
+            return searcher;
         }
 
         private static string GetWMIString(string obj, string query, string sort)

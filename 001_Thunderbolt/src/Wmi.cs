@@ -104,6 +104,13 @@ namespace Thunderbolt
             catch (ManagementException e)
             {
                 Console.WriteLine("An error occurred: " + e.Message);
+                foreach (ManagementEventWatcher w in watcher)
+                {
+                    if (w != null)
+                    {
+                        w.Stop();
+                    }
+                }
                 return false;
             }
 
@@ -159,7 +166,7 @@ namespace Thunderbolt
                 }
                 else if (className.CompareTo(WMIConsts.Events.InstabilityEvent) == 0)
                 {
-                    if (goDownLogicHandler == null)
+                    if (serviceInstableHandler == null)
                     {
                         Debug.Assert(false);
                         return;
@@ -200,6 +207,10 @@ namespace Thunderbolt
                         return false;
                     }
                 }
+                else
+                {
+                    return false;
+                }
             }
             catch
             {
@@ -232,6 +243,10 @@ namespace Thunderbolt
                     {
                         return false;
                     }
+                }
+                else
+                {
+                    return false;
                 }
             }
             catch
@@ -266,6 +281,10 @@ namespace Thunderbolt
                     {
                         return false;
                     }
+                }
+                else
+                {
+                    return false;
                 }
 
             }
@@ -314,8 +333,9 @@ namespace Thunderbolt
 
                 return DataStore.Me.controllers;
             }
-            catch (Exception)
+            catch (Exception exc)
             {
+                Logger.Instance.WriteLog("Exception in Wmi::GetControllerDetails() " + exc.ToString());
                 return null;
             }
         }
@@ -626,7 +646,7 @@ namespace Thunderbolt
             int p2pDevices = 0;
             int Devices = 0;
 
-            if (testModeMaxP2pCount <= 0 && testModeMaxDeviceCount <= 0)
+            if (testModeMaxP2pCount == 0 && testModeMaxDeviceCount == 0)
             {
                 return;
             }
@@ -690,6 +710,9 @@ namespace Thunderbolt
                                 return;
                             }
                         }
+
+                        Device newDevice = port.InsertDevice(type, (uint)idx);
+                        UpdateTestDevice(newDevice, null);
 
                         if (type == DeviceType.P2P)
                         {

@@ -135,8 +135,8 @@ namespace Thunderbolt
                     MessageBoxEx.CloseMessageBox(null);
                 }
                 Hide();
-                uint maxDevInChain = port.Devices.Keys.Max();
-                for (int i = (int)maxDevInChain; i >= 0; i--)
+                int maxDevInChain = port.Devices.Count > 0 ? (int)port.Devices.Keys.Max() : -1;
+                for (int i = maxDevInChain; i >= 0; i--)
                 {
                     RemoveThunderboltDevice(i);
                     port.Devices.Remove((uint)i);
@@ -153,7 +153,7 @@ namespace Thunderbolt
                         uint maxExistingDevInChain = port.Devices.Keys.Max();
                         for (int i = (int)maxExistingDevInChain; i >= firstNotEqual; i--)
                         {
-                            if (port.Devices.Values.ElementAt(i).Errors != 0)
+                            if (port.Devices.ContainsKey((uint)i) && port.Devices[(uint)i].Errors != 0)
                             {
                                 break;
                             }
@@ -427,6 +427,7 @@ namespace Thunderbolt
             picChain_2.Image = tbtChain;
             picChain_3.Image = tbtChain;
             picChain_4.Image = tbtChain;
+            picChain_5.Image = tbtChain;
             IsClosed = false;
         }
 

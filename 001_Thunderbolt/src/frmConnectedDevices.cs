@@ -1821,7 +1821,7 @@ namespace Thunderbolt
 
         /// <summary>
         /// Builds the peer manager when any port has a peer, refreshes it, opens the tab for the
-        /// given UUID when one is passed, and brings it forward.
+        /// given UUID when one is passed, and brings it forward. Without a peer nothing is shown.
         /// </summary>
         private void OpenPeerForm(string UUID)
         {
@@ -1839,6 +1839,9 @@ namespace Thunderbolt
                 if (P2PManager != null && port.P2PDevice == null || port.P2PDevice != null)
                     P2PManager.UpdateUI();
             }
+            // The peer may have gone before this instance started; then there is nothing to show.
+            if (P2PManager == null)
+                return;
             if (!string.IsNullOrEmpty(UUID))
                 P2PManager.SetTab(UUID);
             ShowForm(P2PManager);

@@ -48,7 +48,7 @@ namespace WifiCredentialPrompter
                     if (args[3].Length > 2 )
                         prefix = args[3].Substring( 0, 2 );
                     if (prefix == "0x" || prefix == "0X")
-                        mask = (ulong)Convert.ToInt32( args[3], 16 );
+                        mask = Convert.ToUInt64( args[3], 16 );
                     else
                         mask = ulong.Parse( args[3], NumberStyles.HexNumber );
                     Console.WriteLine( "Got mask " + mask );
@@ -59,7 +59,7 @@ namespace WifiCredentialPrompter
                     if (args[4].Length > 2)
                         prefix = args[4].Substring(0, 2);
                     if (prefix == "0x" || prefix == "0X")
-                        mask2 = (ulong)Convert.ToInt32(args[4], 16);
+                        mask2 = Convert.ToUInt64(args[4], 16);
                     else
                         mask2 = ulong.Parse(args[4], NumberStyles.HexNumber);
                     Console.WriteLine("Got mask2 " + mask2);
@@ -74,6 +74,7 @@ namespace WifiCredentialPrompter
             catch (Exception ex)
             {
                 Console.WriteLine("EXCEPTION " + ex.Message);
+                return;
             }
 
             if (mask == 0)

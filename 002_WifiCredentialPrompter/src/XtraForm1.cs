@@ -458,6 +458,12 @@ namespace WifiCredentialPrompter
         }
         private void TerminateApplication()
         {
+            // The status loop's thread has no message loop of its own: the form's thread ends it.
+            if (InvokeRequired)
+            {
+                Invoke((MethodInvoker)TerminateApplication);
+                return;
+            }
             if (Application.MessageLoop)
             {
                 // Close the form, which closes the application.
@@ -493,7 +499,17 @@ namespace WifiCredentialPrompter
                 if (_ConnectInProgress == true)
                 {
                     String cur_s = SmartConnect.APS[_interfaceIndex].CurrentConnectStatus;
-                    labelControl_status.Text = Properties.Resources.ConnectStatus + " " + cur_s;
+                    try
+                    {
+                        this.Invoke((MethodInvoker)delegate
+                        {
+                            labelControl_status.Text = Properties.Resources.ConnectStatus + " " + cur_s;
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("RefreshThreadFunc:[invoking status delegate] " + ex.Message);
+                    }
 
                     if ("error" == cur_s)
                     {

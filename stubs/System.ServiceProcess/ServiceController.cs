@@ -14,7 +14,7 @@ namespace System.ServiceProcess
         Running = 4,
     }
 
-    public class ServiceController
+    public class ServiceController : System.ComponentModel.Component
     {
         private readonly string name;
 

@@ -89,6 +89,9 @@ namespace Tests.Wifi
                 form.Show();
                 Control key = form.Controls["textEdit_securitykey"], failure = form.Controls["labelControl_failure_status"];
                 Button join = (Button)form.Controls["button1"];
+                int formThread = Thread.CurrentThread.ManagedThreadId;
+                bool changedElsewhere = false;
+                form.Controls["labelControl_status"].TextChanged += (s, e) => changedElsewhere |= Thread.CurrentThread.ManagedThreadId != formThread;
                 key.Text = "wrong";
                 join.PerformClick();
                 Assert.False(join.Enabled);
@@ -99,6 +102,7 @@ namespace Tests.Wifi
                 key.Text = "correct horse";
                 join.PerformClick();
                 Assert.True(Pump(() => form.Controls["labelControl_status"].Text == Resources.ConnectComplete));
+                Assert.False(changedElsewhere);
             } // disposing stops the status loop before it ends the process
         }
 

@@ -200,8 +200,38 @@ namespace Tests.WinFormsForms
         }
 
         [Fact]
+        public void ApprovalWindowClosesWhenNothingIsLeftToApproveAndStaysClosed()
+        {
+            Save();
+            UIPort ui = new UIPort(DataStore.Me.GetPort(0), cmd => true);
+            bool closed = false;
+            Tbt.Elements("Device").Remove();
+            Save();
+            ui.UpdateDevicesUI(DataStore.Me.GetPort(0), ref closed);
+            Assert.True(closed);
+
+            // A device that reports an error leaves nothing to approve either.
+            AddDevice(Disk, 0, 0, 0, "Fabrikam", "SSD 1TB", "");
+            SetDevice(Disk, "Errors", 1);
+            Save();
+            closed = false;
+            ui.UpdateDevicesUI(DataStore.Me.GetPort(0), ref closed);
+            Assert.True(closed);
+        }
+
+        [Fact]
         public void PeerWindowOkWritesTheChosenModeAndCancelMarksNotified()
         {
+            // PEER for a peer that has gone by the time the elevated instance starts: nothing opens.
+            Save();
+            Exception error = null;
+            System.Threading.ThreadExceptionEventHandler onError = (s, e) => error = e.Exception;
+            Application.ThreadException += onError;
+            new frmConnectedDevices(new[] { "PEER", Peer }).Show();
+            Application.ThreadException -= onError;
+            Assert.Null(error);
+            Assert.Empty(Application.OpenForms.OfType<frmP2PManager>());
+
             AddDevice(Peer, 2, 0, 0, "", "", "OFFICE-PC", 1);
             AddDevice(Lab, 2, 0, 1, "", "", "LAB-PC");
             Save();

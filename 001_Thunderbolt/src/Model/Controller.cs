@@ -163,7 +163,7 @@ namespace Thunderbolt.Model
                                  "",
                                  5))
             {
-                // Sorting by Index lets this list be paired with Ports by position below.
+                // Sorting by Index keeps Ports built below in Index order.
                 var relevantPorts = searcher.Get().Cast<ManagementBaseObject>().OrderBy(obj => obj[WMIConsts.Port.Index]).ToList();
 
                 // Ports are built only once; later calls keep the same Port objects and only
@@ -180,10 +180,13 @@ namespace Thunderbolt.Model
 
                 for (int i = 0; i < Ports.Count; i++)
                 {
-                    // Pairing is by position: for example, the second Port takes the flags of the
-                    // second-lowest Index returned by the query.
-                    Ports[i].UserNotified = (UserNotified)relevantPorts[i][WMIConsts.Port.UserNotified];
-                    Ports[i].Warnings = (Port.Warning)relevantPorts[i][WMIConsts.Port.Warnings];
+                    // Pairing is by Index: each Port takes the flags of the query entry with the
+                    // same Index, and a Port whose entry is missing keeps its flags.
+                    var relevantPort = relevantPorts.FirstOrDefault(obj => (byte)obj[WMIConsts.Port.Index] == Ports[i].Index);
+                    if (relevantPort == null)
+                        continue;
+                    Ports[i].UserNotified = (UserNotified)relevantPort[WMIConsts.Port.UserNotified];
+                    Ports[i].Warnings = (Port.Warning)relevantPort[WMIConsts.Port.Warnings];
                 }
             }
         }

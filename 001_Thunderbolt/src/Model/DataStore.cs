@@ -190,13 +190,15 @@ namespace Thunderbolt.Model
             string ApprovalLevel = "ApprovalLevel";
             try
             {
-                var registryKey = Registry.LocalMachine.OpenSubKey(RegistryPaths.TbtSettingsRegPath, RegistryKeyPermissionCheck.ReadSubTree);
-                if (registryKey != null)
+                using (var registryKey = Registry.LocalMachine.OpenSubKey(RegistryPaths.TbtSettingsRegPath, RegistryKeyPermissionCheck.ReadSubTree))
                 {
-                    var pValue = registryKey.GetValue(ApprovalLevel);
-                    // A missing value leaves approval requiring admin. A value that is not an int
-                    // makes the cast throw; the error is logged and the previous setting is kept.
-                    DeviceManagementRequiresAdmin = (pValue == null || ((int) pValue != 1));
+                    if (registryKey != null)
+                    {
+                        var pValue = registryKey.GetValue(ApprovalLevel);
+                        // A missing value leaves approval requiring admin. A value that is not an int
+                        // makes the cast throw; the error is logged and the previous setting is kept.
+                        DeviceManagementRequiresAdmin = (pValue == null || ((int) pValue != 1));
+                    }
                 }
             }
             catch (Exception ex)
@@ -320,8 +322,10 @@ namespace Thunderbolt.Model
                 {
                     // A missing key or DisplayVersion value throws here and is caught, so the
                     // caller gets the unknown text and may retry.
-                    var subKey = key.OpenSubKey("{" + ProductId.Id + "}");
-                    return subKey.GetValue("DisplayVersion").ToString();
+                    using (var subKey = key.OpenSubKey("{" + ProductId.Id + "}"))
+                    {
+                        return subKey.GetValue("DisplayVersion").ToString();
+                    }
                 }
             }
             catch (Exception ex)

@@ -29,8 +29,10 @@ namespace Thunderbolt.Model {
         }
         public static ManagementObjectCollection GetClassInstances(string path) {
             EtwLogger.Log.WmiProcedure(path, "GetInstances");
-            ManagementClass mClass = GetManagementClass(path);
-            return mClass.GetInstances();
+            using (ManagementClass mClass = GetManagementClass(path))
+            {
+                return mClass.GetInstances();
+            }
         }
         public static ManagementClass GetManagementClass(string classPath) {
             ManagementScope scope = new ManagementScope(WMIConsts.TBTPath);
@@ -41,11 +43,9 @@ namespace Thunderbolt.Model {
         public static ManagementObject GetObject(ManagementScope scope, string fullPath, string obj, string instanceID) {
             EtwLogger.Log.WmiProcedure(obj, "Get", instanceID);
             try {
-                using (ManagementObject wmiObj = new ManagementObject(scope, new ManagementPath(fullPath + ":" + obj + ".UUID='" + instanceID + "'"), null))
-                {
-                    wmiObj.Get();
-                    return wmiObj;
-                }
+                ManagementObject wmiObj = new ManagementObject(scope, new ManagementPath(fullPath + ":" + obj + ".UUID='" + instanceID + "'"), null);
+                wmiObj.Get();
+                return wmiObj;
             }
             catch
             {

@@ -289,8 +289,9 @@ namespace Thunderbolt.Model
                     ToastManager.Send(StringTable.PRE_BOOT_DEVICES_EXCEEDS_CAPACITY);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                EtwLogger.Log.ErrorTrace(ex);
             }
         }
 
@@ -329,6 +330,7 @@ namespace Thunderbolt.Model
                 else
                 {
                     EtwLogger.Log.WarningTrace("Setting user decision failed to get the device");
+                    return false;
                 }
             }
             catch
@@ -366,6 +368,10 @@ namespace Thunderbolt.Model
                     {
                         return false;
                     }
+                }
+                else
+                {
+                    return false;
                 }
             }
             catch
@@ -519,6 +525,7 @@ namespace Thunderbolt.Model
             }
             catch (Exception ex)
             {
+                EtwLogger.Log.ErrorTrace(ex);
                 return null; // failure.
             }
         }
@@ -656,8 +663,9 @@ namespace Thunderbolt.Model
                     settingsList.Add(settings);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                EtwLogger.Log.ErrorTrace(ex);
             }
 
             if (settingsList.Count < 1)
