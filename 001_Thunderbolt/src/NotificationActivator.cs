@@ -61,8 +61,8 @@ namespace Thunderbolt
             ActivationHandle = (Action<string>) Delegate.Combine(ActivationHandle, activationHandle);
             try
             {
-                // Start the server.
-                _cookie =
+                // Start the server, once: a later call only adds its handler.
+                _cookie = _cookie ??
                     RegistrationService.RegisterTypeForComClients(typeof(NotificationActivator),
                         RegistrationClassContext.LocalServer, RegistrationConnectionType.MultipleUse);
 
@@ -93,6 +93,7 @@ namespace Thunderbolt
             if (_cookie != null)
             {
                 RegistrationService.UnregisterTypeForComClients((int) _cookie);
+                _cookie = null;
             }
         }
 

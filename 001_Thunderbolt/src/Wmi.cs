@@ -391,8 +391,9 @@ namespace Thunderbolt
                     readList.Add(setting);
                 }
             }
-            catch (Exception)
+            catch (Exception exc)
             {
+                Logger.Instance.WriteLog("Exception in Wmi::GetSettings() " + exc.ToString());
             }
 
             return readList;

@@ -50,7 +50,7 @@ namespace Tests.WmiCalls
         }
 
         [Fact]
-        public void AStoppedServiceIsStartedBeforeSettingsAreWritten()
+        public void AStoppedServiceIsStartedBeforeSettingsAreWrittenAndAnUninstalledOneIsNotFound()
         {
             Type serviceUtils = typeof(Wmi).Assembly.GetType("Thunderbolt.ServiceUtils");
             Edit("Status=\"Running\"", "Status=\"Stopped\"");
@@ -58,6 +58,10 @@ namespace Tests.WmiCalls
             Assert.False((bool)serviceUtils.GetMethod("IsServiceRunning", Type.EmptyTypes).Invoke(null, null));
             Assert.True((bool)serviceUtils.GetMethod("CheckAndStartService").Invoke(null, null));
             Assert.Contains("Status=\"Running\"", File.ReadAllText(state));
+
+            Assert.True((bool)serviceUtils.GetMethod("IsServiceExists", Type.EmptyTypes).Invoke(null, null));
+            Edit("<Service ", "<Uninstalled ");
+            Assert.False((bool)serviceUtils.GetMethod("IsServiceExists", Type.EmptyTypes).Invoke(null, null));
         }
 
         [Fact]
