@@ -205,8 +205,8 @@ namespace Thunderbolt
             }
 
             this.Close();
-            var s = new TbtServiceManager();
-            if (!s.IsServiceExists() || !s.StartService())
+            var serviceManager = new TbtServiceManager();
+            if (!serviceManager.IsServiceExists() || !serviceManager.StartService())
             {
                 return;
             }

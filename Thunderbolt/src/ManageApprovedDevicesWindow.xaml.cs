@@ -224,8 +224,8 @@ namespace Thunderbolt
                 return;
             }
 
-            var s = new TbtServiceManager();
-            if (!s.IsServiceExists() || !s.StartService())
+            var serviceManager = new TbtServiceManager();
+            if (!serviceManager.IsServiceExists() || !serviceManager.StartService())
             {
                 return;
             }
@@ -287,8 +287,8 @@ namespace Thunderbolt
                 return;
             }
 
-            var s = new TbtServiceManager();
-            if (!s.IsServiceExists() || !s.StartService())
+            var serviceManager = new TbtServiceManager();
+            if (!serviceManager.IsServiceExists() || !serviceManager.StartService())
             {
                 return;
             }

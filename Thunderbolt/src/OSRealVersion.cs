@@ -17,13 +17,13 @@ namespace Thunderbolt
       Win81 = new Version(6, 3);
       try
       {
-        var sq = new SelectQuery("select * from Win32_OperatingSystem");
-        using (var searcher = new ManagementObjectSearcher(sq))
+        var query = new SelectQuery("select * from Win32_OperatingSystem");
+        using (var searcher = new ManagementObjectSearcher(query))
         {
           using (var results = searcher.Get())
           {
-            var ver = new Version(results.Cast<ManagementObject>().First().GetPropertyValue("version").ToString());
-            RealVersion = new Version(ver.Major, ver.Minor);
+            var version = new Version(results.Cast<ManagementObject>().First().GetPropertyValue("version").ToString());
+            RealVersion = new Version(version.Major, version.Minor);
           }
         }
       }

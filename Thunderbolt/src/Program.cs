@@ -8,9 +8,7 @@
 using System;
 using System.Windows.Forms;
 using System.Threading;
-using Thunderbolt;
 using Thunderbolt.Model;
-using Microsoft.Win32;
 using System.Security.Principal;
 using System.IO;
 using System.IO.Pipes;

@@ -174,11 +174,11 @@ namespace Thunderbolt
         {
             get
             {
-                Window w1 = FindWindow(typeof(ViewSettingsWindow).Name);
-                Window w2 = FindWindow(typeof(SettingsControllersWindow).Name);
-                Window w3 = FindWindow(typeof(ManageApprovedDevicesWindow).Name);
+                Window settingsWindow = FindWindow(typeof(ViewSettingsWindow).Name);
+                Window controllersWindow = FindWindow(typeof(SettingsControllersWindow).Name);
+                Window approvedDevicesWindow = FindWindow(typeof(ManageApprovedDevicesWindow).Name);
 
-                return (w1 != null) || (w2 != null) || (w3 != null);
+                return (settingsWindow != null) || (controllersWindow != null) || (approvedDevicesWindow != null);
             }
         }
 
@@ -622,9 +622,9 @@ namespace Thunderbolt
             List<string> keysToRemove = new List<string>();
             foreach (string portName in errorMessageBoxesList.Keys)
             {
-                string[] ints = portName.Split('.');
-                int controllerIndex = int.Parse(ints[0]);
-                uint portIndex = uint.Parse(ints[1]);
+                string[] parts = portName.Split('.');
+                int controllerIndex = int.Parse(parts[0]);
+                uint portIndex = uint.Parse(parts[1]);
                 if (controllerIndex >= dataStore.Controllers.Count)
                 {
                     keysToRemove.Add(portName);

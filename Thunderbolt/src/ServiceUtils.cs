@@ -105,7 +105,7 @@ namespace Thunderbolt
         {
             try
             {
-                ServiceController foundService = ServiceController.GetServices().FirstOrDefault(s => s.DisplayName == serviceName); ;
+                ServiceController foundService = ServiceController.GetServices().FirstOrDefault(s => s.DisplayName == serviceName);
 
                 // The error dialog is shown here both for a missing service and for any exception,
                 // so callers need not show their own.

@@ -1,7 +1,4 @@
 using System;
-using System.Windows.Forms;
-
-using System.Management;
 
 namespace Thunderbolt
 {

@@ -2,9 +2,9 @@ namespace Thunderbolt
 {
   static class ToastDefinitions
   {
-    public static bool WasToastActivated(int ret)
+    public static bool WasToastActivated(int result)
     {
-      return ((ret == (int)TPStatus.ToastActivated) || (ret == (int)TPStatus.Ok));
+      return ((result == (int)TPStatus.ToastActivated) || (result == (int)TPStatus.Ok));
     }
 
     public enum TPStatus

@@ -11,7 +11,7 @@ namespace Thunderbolt
     private ResultDelegate onResult;
     private string args;
     private string path;
-    private Process theProc;
+    private Process process;
 
     public ToastLauncher(string exePath)
     {
@@ -61,41 +61,41 @@ namespace Thunderbolt
 
     public ToastDefinitions.TPStatus DoLaunch()
     {
-      ToastDefinitions.TPStatus ret;
+      ToastDefinitions.TPStatus status;
       bool shouldCallBack = (onResult != null);
-      theProc = new Process();
+      process = new Process();
       try
       {
-        theProc.StartInfo.Arguments = args;
-        theProc.StartInfo.FileName = path;
-        theProc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-        theProc.StartInfo.CreateNoWindow = true;
-        theProc.EnableRaisingEvents = true;
+        process.StartInfo.Arguments = args;
+        process.StartInfo.FileName = path;
+        process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+        process.StartInfo.CreateNoWindow = true;
+        process.EnableRaisingEvents = true;
         if (shouldCallBack)
         {
-          theProc.Exited += myExitFunctionCaller;
+          process.Exited += OnProcessExited;
         }
-        theProc.Start();
+        process.Start();
         if (!shouldCallBack)
         {
-          theProc.Dispose();
+          process.Dispose();
         }
-        ret = ToastDefinitions.TPStatus.Ok;
+        status = ToastDefinitions.TPStatus.Ok;
       }
       catch (Exception)
       {
-        theProc.Dispose();
-        ret = ToastDefinitions.TPStatus.LaunchingErrGeneral;
+        process.Dispose();
+        status = ToastDefinitions.TPStatus.LaunchingErrGeneral;
       }
-      return ret;
+      return status;
     }
-    private void myExitFunctionCaller(object sender, EventArgs e)
+    private void OnProcessExited(object sender, EventArgs e)
     {
       Process proc = (Process)sender;
-      proc.Exited -= myExitFunctionCaller;
-      int ret = proc.ExitCode;
+      proc.Exited -= OnProcessExited;
+      int exitCode = proc.ExitCode;
       proc.Dispose();
-      onResult(ret);
+      onResult(exitCode);
     }
   }
 }

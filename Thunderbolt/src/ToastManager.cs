@@ -43,10 +43,6 @@ namespace Thunderbolt
 
             // set up xml boundaries
             var doc = new Windows.Data.Xml.Dom.XmlDocument();
-            // doc1 refers to the same XmlDocument as doc, so loading through doc1 fills the
-            // document the toast is built from.
-            var doc1 =
-            doc;
 
             var content = new ToastContent
             {
@@ -79,7 +75,7 @@ namespace Thunderbolt
             // The XML includes the launch string built above, for example
             // ToastAction=ApproveAttachedDevices&ReferncedEntity=<uuid>, which OnActivated parses
             // back into an action and a UUID.
-            doc1.LoadXml(content.GetContent());
+            doc.LoadXml(content.GetContent());
 
             var toast = new Windows.UI.Notifications.ToastNotification(doc);
             Notifier.Show(toast);

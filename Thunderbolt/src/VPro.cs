@@ -1,5 +1,3 @@
-using System.Drawing.Text;
-
 namespace Thunderbolt
 {
   public class ThunderboltDevice

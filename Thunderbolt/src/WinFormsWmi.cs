@@ -15,7 +15,7 @@ namespace Thunderbolt
         private static IncomingEventHandler refreshLogicHandler = null;
         private static IncomingEventHandler goDownLogicHandler = null;
         private static IncomingEventHandler serviceInstableHandler = null;
-        private static ManagementEventWatcher[] watcher = new ManagementEventWatcher[WMIConsts.Events.MAX_EVENT_WATCHERS];
+        private static ManagementEventWatcher[] watchers = new ManagementEventWatcher[WMIConsts.Events.MAX_EVENT_WATCHERS];
 
         public static bool StartWMIEventsWatchers(IncomingEventHandler refreshHandler, IncomingEventHandler driversDownHandler,
                                                   IncomingEventHandler instabilityHandler)
@@ -27,9 +27,9 @@ namespace Thunderbolt
             {
                 for (int i = 0; i < WMIConsts.Events.QueryString.Length; i++)
                 {
-                    watcher[i] = new ManagementEventWatcher(WMIConsts.TBTPath, WMIConsts.Events.QueryString[i]);
-                    watcher[i].EventArrived += new EventArrivedEventHandler(OnEventArrived);
-                    watcher[i].Start();
+                    watchers[i] = new ManagementEventWatcher(WMIConsts.TBTPath, WMIConsts.Events.QueryString[i]);
+                    watchers[i].EventArrived += new EventArrivedEventHandler(OnEventArrived);
+                    watchers[i].Start();
                 }
             }
             catch (ManagementException e)
@@ -181,8 +181,7 @@ namespace Thunderbolt
         {
             using (ManagementClass managementClass = GetManagementClass(path))
             {
-                ManagementObjectCollection instances = managementClass.GetInstances();
-                return instances;
+                return managementClass.GetInstances();
             }
         }
 
@@ -190,8 +189,7 @@ namespace Thunderbolt
         {
             ManagementScope scope = new ManagementScope(WMIConsts.TBTPath);
             ManagementPath path = new ManagementPath(classPath);
-            ManagementClass managementClass = new ManagementClass(scope, path, null);
-            return managementClass;
+            return new ManagementClass(scope, path, null);
         }
 
         public static ManagementObject GetObject(ManagementScope scope, string fullPath, string obj, string instanceID)
@@ -323,7 +321,7 @@ namespace Thunderbolt
                 public static string Vendor = "Vendor";
                 public static string Model = "Model";
                 public static string ComputerName = "ComputerName";
-                public static string UserNotified = "SecurityLevel";
+                public static string SecurityLevel = "SecurityLevel";
             }
         }
 

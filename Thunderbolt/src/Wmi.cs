@@ -645,7 +645,7 @@ namespace Thunderbolt
             int chainCountA = maxChainCount;
 
             int p2pDevices = 0;
-            int Devices = 0;
+            int epDevices = 0;
 
             if (testModeMaxP2pCount == 0 && testModeMaxDeviceCount == 0)
             {
@@ -692,14 +692,14 @@ namespace Thunderbolt
                             type = DeviceType.EP;
                         }
 
-                        if (type == DeviceType.EP && testModeMaxDeviceCount >= 0 && Devices >= testModeMaxDeviceCount)
+                        if (type == DeviceType.EP && testModeMaxDeviceCount >= 0 && epDevices >= testModeMaxDeviceCount)
                         {
                             type = DeviceType.P2P;
                         }
 
                         if (type == DeviceType.EP)
                         {
-                            if (testModeMaxDeviceCount >= 0 && Devices >= testModeMaxDeviceCount)
+                            if (testModeMaxDeviceCount >= 0 && epDevices >= testModeMaxDeviceCount)
                             {
                                 return;
                             }
@@ -722,7 +722,7 @@ namespace Thunderbolt
                         }
                         else
                         {
-                            Devices++;
+                            epDevices++;
                         }
                     }
 

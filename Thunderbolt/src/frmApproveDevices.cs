@@ -556,7 +556,7 @@ namespace Thunderbolt
                     return;
                 if (UserDecisionRequiredInit != NO_USER_DECISION_REQUIRED)//There's a device to decide 
                 {
-                    bool isVPro = false;
+                    bool notAllApproved = false;
                     Device dev = port.Devices[(uint)UserDecisionRequiredInit];
                     if (dev.ConnectionMode == ThunderBoltConnectionMode.DontConnect)//No device is approved
                     {
@@ -569,9 +569,9 @@ namespace Thunderbolt
                     {
                         if (port.Devices.Values.Any(dev1 => dev1.ConnectionMode.Equals(ThunderBoltConnectionMode.DontConnect) && (dev1.Errors == 0)))
                         {
-                            isVPro = true;
+                            notAllApproved = true;
                         }
-                        if (isVPro)
+                        if (notAllApproved)
                         {
                             if (MessageBoxWarning(Resources.StringTable.WARNING_NOT_ALL_DEVICES_APPROVED, NO_USER_DECISION_REQUIRED) != DialogResult.Yes)
                             {
@@ -626,7 +626,7 @@ namespace Thunderbolt
                                 Logger.Instance.WriteLog("set user notified will set as notified x devices  " + port.Devices.Count);
                                 foreach (Device dev in port.Devices.Values)
                                 {
-                                    Wmi.SetUserNotified(dev.UUID, 1);
+                                    Wmi.SetUserNotified(dev.UUID, (int)UserNotified.ErrorAndToast);
                                 }
                             }
                             if (ChangeNotifier != null )

@@ -5,9 +5,9 @@
  * notifications arrive through a named-pipe thread. Refreshes run on worker threads and are merged
  * under the TBTLocks locks. Once the ports are re-read, per-port work is posted back to the UI
  * thread, where UpdateFormsAndErrors handles approval, the tree, the ACL, peers and errors in that
- * order. The last state seen for each port is kept in p1/p2 and compared on the next pass to find
- * the depth that changed. When the user lacks required admin rights, actions relaunch the program
- * elevated with a command word that Load acts on.
+ * order. The last state seen for each port is kept in baselinePort0/baselinePort1 and compared on
+ * the next pass to find the depth that changed. When the user lacks required admin rights, actions
+ * relaunch the program elevated with a command word that Load acts on.
  */
 using System;
 using System.Collections.Generic;
@@ -16,15 +16,10 @@ using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Threading;
-using System.Management;
-using System.Runtime.InteropServices;
-using Microsoft.Win32;
 using System.IO;
 using System.Security.Principal;
-using System.Security.AccessControl;
 using Thunderbolt.Resources;
 using Thunderbolt.Model;
-using System.ServiceProcess;
 using System.IO.Pipes;
 
 namespace Thunderbolt
@@ -103,8 +98,8 @@ namespace Thunderbolt
         /// Baselines for port 0 and port 1, replaced at the end of each UpdateDevicesTree;
         /// UpdateApproveDevicesBox reads them as the previous state before that happens.
         /// </summary>
-        private Port p1;
-        private Port p2;
+        private Port baselinePort0;
+        private Port baselinePort1;
         /// <summary>
         /// Devices gathered while an error dialog is up, keyed by depth; after the dialog closes
         /// they are marked as notified and the map is emptied.
@@ -170,7 +165,7 @@ namespace Thunderbolt
                 Int32 nChangedDepth;
                 Port portToCmp;
                 // if it is not the first run
-                portToCmp = (port.PortNum == 0) ? p1 : p2;
+                portToCmp = (port.PortNum == 0) ? baselinePort0 : baselinePort1;
                 Logger.Instance.WriteLog ("UpdateDevicesTree will update x devices  " + port.Devices.Count);
                 // An absent or empty baseline goes through the full rebuild branch below rather
                 // than a diff.
@@ -264,9 +259,9 @@ namespace Thunderbolt
                 // The new Port built from the current state becomes the baseline for the next call
                 // and for UpdateApproveDevicesBox.
                 if (port.PortNum == 0)
-                    p1 = new Port(port);
+                    baselinePort0 = new Port(port);
                 else
-                    p2 = new Port(port);
+                    baselinePort1 = new Port(port);
             }
             catch (Exception ex)
             {
@@ -295,7 +290,7 @@ namespace Thunderbolt
             Logger.Instance.WriteLog("UpdateApproveDevicesBox - Entry");
             try
             {
-                Port previousPort = port.PortNum == 0 ? p1 : p2;
+                Port previousPort = port.PortNum == 0 ? baselinePort0 : baselinePort1;
                 int changedDepth = -1;
                 
                 // With true as second argument this comparison is the approval-oriented one; a
@@ -641,14 +636,14 @@ namespace Thunderbolt
             foreach (KeyValuePair<UInt32, Device> pair in DevicesToNotify)
             {
                 if (pair.Value.HasErrorUserNotNotified)
-                    Wmi.SetUserNotified(pair.Value.UUID, 1);
+                    Wmi.SetUserNotified(pair.Value.UUID, (int)UserNotified.ErrorAndToast);
             }
             DevicesToNotify.Clear();
         }
 
         /// <summary>
-        /// Order matters: UpdateApproveDevicesBox compares against p1/p2 before UpdateDevicesTree
-        /// overwrites them, so swapping the two calls would make approval see no change.
+        /// Order matters: UpdateApproveDevicesBox compares against baselinePort0/baselinePort1 before
+        /// UpdateDevicesTree overwrites them, so swapping the two calls would make approval see no change.
         /// </summary>
         private void updateAllForms(Port port)
         {
@@ -1795,7 +1790,7 @@ namespace Thunderbolt
                 }
 
             }
-            bool firstTime = false;
+            bool peerApprovalNeeded = false;
 
             foreach (Port port in DataStore.Me.GetPorts())
             {
@@ -1811,9 +1806,9 @@ namespace Thunderbolt
                 if (P2PManager != null && port.P2PDevice == null || port.P2PDevice != null )
                     P2PManager.UpdateUI();
                 if (port.P2PDevice != null && port.P2PDevice.IsApprovalNeeded)
-                    firstTime = true;
+                    peerApprovalNeeded = true;
             }
-            if (firstTime)
+            if (peerApprovalNeeded)
                 P2PManager.Show();
 
             Logger.Instance.WriteLog("This amount of ports will be displayed: " + numDisplayed);
@@ -2107,9 +2102,9 @@ namespace Thunderbolt
         /// </summary>
         private bool wasJustElevated()
         {
-            bool temp = elevated;
+            bool wasElevated = elevated;
             elevated = false;
-            return temp;
+            return wasElevated;
         }
 
         /// <summary>

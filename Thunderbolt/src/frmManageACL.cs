@@ -7,14 +7,10 @@
  * only when both ServiceUtils checks return true.
  */
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Thunderbolt.Resources;
-using System.ServiceProcess;
-using System.Management;
-using System.Timers;
 using System.Linq;
 namespace Thunderbolt
 {

@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Thunderbolt.Resources;
-using System.Timers;
 #endregion
 
 namespace Thunderbolt

@@ -117,7 +117,7 @@ namespace Thunderbolt
             {
                 foreach (TabPage page in tabPeers.TabPages)
                 {
-                    Wmi.SetUserNotified(page.Name, 1);
+                    Wmi.SetUserNotified(page.Name, (int)UserNotified.ErrorAndToast);
                 }
                 if (ChangeNotifier != null)
                     ChangeNotifier(this);

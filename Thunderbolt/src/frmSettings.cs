@@ -4,10 +4,7 @@
  * back, and then calls the callback the caller supplied.
  */
 using System;
-using System.Security.Principal;
 using System.Windows.Forms;
-using Thunderbolt.Properties;
-using System.Management;
 
 namespace Thunderbolt
 {

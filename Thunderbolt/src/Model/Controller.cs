@@ -52,29 +52,29 @@ namespace Thunderbolt.Model
         }
 
         public uint Generation { get; set; }
-        private string generation = StringTable.UNKNOWN;
+        private string tbtGeneration = StringTable.UNKNOWN;
         /// <summary>
         /// This string is independent of Generation. It maps 1, 2 and 3 to product names, stores
         /// any other value unchanged, and starts as the unknown text.
         /// </summary>
         public string TbtGeneration
         {
-            get { return generation; }
+            get { return tbtGeneration; }
             set
             {
                 switch (value)
                 {
                     case "1":
-                        generation = "Thunderbolt";
+                        tbtGeneration = "Thunderbolt";
                         break;
                     case "2":
-                        generation = "Thunderbolt 2";
+                        tbtGeneration = "Thunderbolt 2";
                         break;
                     case "3":
-                        generation = "Thunderbolt 3";
+                        tbtGeneration = "Thunderbolt 3";
                         break;
                     default:
-                        generation = value;
+                        tbtGeneration = value;
                         break;
                 }
             }
@@ -158,7 +158,7 @@ namespace Thunderbolt.Model
         {
             // WQL string literals use backslash as an escape character, so each backslash in the
             // controller id is doubled before it goes into the filter.
-            using (var searcher = WMIUtils.GetEnumeration("TbtPort",
+            using (var searcher = WMIUtils.GetEnumeration(WMIConsts.Port.Path,
                                  string.Format("{0}='{1}'", WMIConsts.Port.ControllerId, ControllerId.Replace(@"\", @"\\")),
                                  "",
                                  5))

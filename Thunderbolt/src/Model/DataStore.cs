@@ -230,12 +230,12 @@ namespace Thunderbolt.Model
             // then survive the prune below.
             if (!wmi.TestChanged)
             {
-                ResetUpdatedControllersFromService();
+                ResetDevicesUpdatedFromService();
             }
             var status = wmi.GetAllDevices(this);
             // Any device whose UpdatedFromService is still false after the query is dropped from
             // the flat list.
-            RemoveNotUpdatedControllersFromService();
+            RemoveDevicesNotUpdatedFromService();
             
             UpdateDisplayPortNumbers();
             return status;
@@ -317,8 +317,7 @@ namespace Thunderbolt.Model
         {
             try
             {
-                string keyToQuery = ProductRegPath;
-                using (var key = Registry.LocalMachine.OpenSubKey(keyToQuery))
+                using (var key = Registry.LocalMachine.OpenSubKey(ProductRegPath))
                 {
                     // A missing key or DisplayVersion value throws here and is caught, so the
                     // caller gets the unknown text and may retry.
@@ -350,7 +349,7 @@ namespace Thunderbolt.Model
         /// Clears every device's mark before a refresh, so only devices marked during the coming
         /// query survive the prune.
         /// </summary>
-        private void ResetUpdatedControllersFromService()
+        private void ResetDevicesUpdatedFromService()
         {
             foreach (var d in Devices)
             {
@@ -358,7 +357,7 @@ namespace Thunderbolt.Model
             }
         }
 
-        private void RemoveNotUpdatedControllersFromService()
+        private void RemoveDevicesNotUpdatedFromService()
         {
             // Iterates a copy, because removing items from the collection being enumerated would
             // throw.

@@ -6,9 +6,6 @@ using Thunderbolt.Resources;
 
 namespace Thunderbolt.Model
 {
-    using System.Resources;
-    using System.Reflection;
-
     public class Device : INotifyPropertyChanged
     {
         #region Fields
@@ -27,7 +24,7 @@ namespace Thunderbolt.Model
 
         private ObservableCollection<string> approvalChoices = new ObservableCollection<string>();
 
-        public delegate void FieldChangedDelegate(Device d);
+        public delegate void FieldChangedDelegate(Device device);
 
         #endregion
 
@@ -46,9 +43,9 @@ namespace Thunderbolt.Model
             OnPropertyChanged("");
         }
 
-        public Device(Port p)
+        public Device(Port port)
         {
-            this.Port = p;
+            this.Port = port;
             CreateApprovalChoices();
             userNotified = UserNotified.NotNotified;
         }
@@ -100,14 +97,14 @@ namespace Thunderbolt.Model
 
         public event FieldChangedDelegate TypeUpdater;
 
-        private DeviceType t;
+        private DeviceType type;
         public DeviceType Type
         {
-            get { return t; }
+            get { return type; }
             set
             {
-                var old = t;
-                t = value;
+                var old = type;
+                type = value;
                 if (old != value)
                 {
                     if (TypeUpdater != null)
@@ -165,11 +162,11 @@ namespace Thunderbolt.Model
             get { return decision; }
             set
             {
-                bool oldDeviceConnected = decision == ThunderBoltConnectionMode.DontConnect;
+                bool wasDontConnect = decision == ThunderBoltConnectionMode.DontConnect;
 
                 decision = value;
 
-                NeedsWarning = oldDeviceConnected;
+                NeedsWarning = wasDontConnect;
 
                 OnPropertyChanged("SelectedDecisionItem");
                 OnPropertyChanged("IsDoNotConnect");
@@ -221,11 +218,11 @@ namespace Thunderbolt.Model
             get
             {
                 EtwLogger.Log.DebugTrace("" + this.DisplayName + ", Decision: " + this.Decision + ", Position in chain: " + this.PositionInChain);
-                foreach (string stat in approvalChoices)
+                foreach (string choice in approvalChoices)
                 {
-                    if (decision == StringToMode(stat))
+                    if (decision == StringToMode(choice))
                     {
-                        return stat;
+                        return choice;
                     }
                 }
                 return StringTable.DECISION_CONNECT_ONCE;
@@ -575,7 +572,7 @@ namespace Thunderbolt.Model
 
         public static EpWarning? SuppressedWarnings
         {
-            get { return _suppressedWarnings ?? (_suppressedWarnings = (EpWarning)((byte)(RegistryPaths.GetValue(RegistryPaths.TbtUserSettings, SuppressedWarningsRegName, (int)0)))); }
+            get { return _suppressedWarnings ?? (_suppressedWarnings = (EpWarning)((byte)(RegistryPaths.GetValue(RegistryPaths.TbtUserSettings, SuppressedWarningsRegName, 0)))); }
             set
             {
                 _suppressedWarnings = value;
@@ -600,7 +597,7 @@ namespace Thunderbolt.Model
         {
             get
             {
-                return Warnings != (EpWarning)0;
+                return Warnings != EpWarning.None;
             }
         }
 
@@ -640,7 +637,7 @@ namespace Thunderbolt.Model
         {
             get
             {
-                return Errors != (EpError)0;
+                return Errors != EpError.None;
             }
         }
 

@@ -1,9 +1,5 @@
 using System;
 
-using System.Windows.Controls;
-using Thunderbolt.Resources;
-using System.Management;
-
 namespace Thunderbolt.Model
 {
     [Flags]

@@ -1,7 +1,4 @@
-using Thunderbolt.Resources;
 using System;
-using System.Management;
-using System.Windows;
 
 namespace Thunderbolt.Model
 {

@@ -87,8 +87,8 @@ namespace Thunderbolt.Model
         {
             if (args.Length > 0)
             {
-                var trace = new StackFrame(2, true);
-                args[args.Length - 1] += string.Format(" [{0} {1}]", trace.GetMethod().Name, Path.GetFileNameWithoutExtension(trace.GetFileName()));
+                var frame = new StackFrame(2, true);
+                args[args.Length - 1] += string.Format(" [{0} {1}]", frame.GetMethod().Name, Path.GetFileNameWithoutExtension(frame.GetFileName()));
             }
             this.WriteEvent(id, args);
         }

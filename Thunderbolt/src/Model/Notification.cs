@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Resources;
-using System.Text;
 using Thunderbolt.Resources;
 
 namespace Thunderbolt.Model

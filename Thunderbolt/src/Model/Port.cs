@@ -63,7 +63,7 @@ namespace Thunderbolt.Model
 
         public static Warning SuppressedWarnings
         {
-            get { return (_suppressedWarnings ?? (_suppressedWarnings = (Warning)((byte)(RegistryPaths.GetValue(RegistryPaths.TbtUserSettings, SuppressedWarningsRegName, (int)0))))).Value; }
+            get { return (_suppressedWarnings ?? (_suppressedWarnings = (Warning)((byte)(RegistryPaths.GetValue(RegistryPaths.TbtUserSettings, SuppressedWarningsRegName, 0))))).Value; }
             set
             {
                 _suppressedWarnings = value;

@@ -1,7 +1,3 @@
-
-using Microsoft.Win32;
-using Thunderbolt.Resources;
-
 namespace Thunderbolt.Model
 {
     public enum ThunderBoltConnectionMode

@@ -1,7 +1,3 @@
-using Thunderbolt.Resources;
-using System.Management;
-using System.Windows;
-
 namespace Thunderbolt.Model {
     public enum ThunderBoltDeviceAccessLevel {
         Unknown = 0,

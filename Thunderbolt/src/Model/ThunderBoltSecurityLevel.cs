@@ -1,8 +1,3 @@
-
-using System.Windows.Controls;
-using Thunderbolt.Resources;
-using System.Management;
-
 namespace Thunderbolt.Model
 {
     public enum ThunderBoltSecurityLevel

@@ -85,7 +85,7 @@ namespace Thunderbolt.Model {
                 public static string Vendor = "Vendor";
                 public static string Model = "Model";
                 public static string ComputerName = "ComputerName";
-                public static string UserNotified = "SecurityLevel";
+                public static string SecurityLevel = "SecurityLevel";
             }
         }
 

@@ -1,7 +1,6 @@
 
 using System;
 using System.Management;
-using System.Xml.Serialization;
 
 
 namespace Thunderbolt.Model {
@@ -11,9 +10,9 @@ namespace Thunderbolt.Model {
         public static readonly string WHERE = " WHERE ";
         public static bool IsTorritixSystem()
         {
-            using (ManagementClass MClass = new ManagementClass("Win32_ComputerSystem"))
+            using (ManagementClass computerSystemClass = new ManagementClass("Win32_ComputerSystem"))
             {
-                using (ManagementObjectCollection moCollection = MClass.GetInstances())
+                using (ManagementObjectCollection moCollection = computerSystemClass.GetInstances())
                 {
                     if (moCollection.Count != 0)
                     {
@@ -37,8 +36,7 @@ namespace Thunderbolt.Model {
         public static ManagementClass GetManagementClass(string classPath) {
             ManagementScope scope = new ManagementScope(WMIConsts.TBTPath);
             ManagementPath path = new ManagementPath(classPath);
-            ManagementClass mClass = new ManagementClass(scope, path, null);
-            return mClass;
+            return new ManagementClass(scope, path, null);
         }
         public static ManagementObject GetObject(ManagementScope scope, string fullPath, string obj, string instanceID) {
             EtwLogger.Log.WmiProcedure(obj, "Get", instanceID);

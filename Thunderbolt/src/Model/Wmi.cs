@@ -101,7 +101,7 @@ namespace Thunderbolt.Model
 
         public bool TestChanged = false;
 
-        private ManagementEventWatcher[] watcher = new ManagementEventWatcher[6];
+        private ManagementEventWatcher[] watcher = new ManagementEventWatcher[WMIConsts.Events.MAX_EVENT_WATCHERS];
 
         private static readonly object instanceLock = new object();
 
@@ -269,9 +269,9 @@ namespace Thunderbolt.Model
                         return;
                     }
 
-                    uint val = (uint)e.NewEvent.Properties["InstabilityCause"].Value;
+                    uint instabilityCause = (uint)e.NewEvent.Properties["InstabilityCause"].Value;
 
-                    serviceInstableHandler((WMIConsts.Events.InstabilityReasons)val);
+                    serviceInstableHandler((WMIConsts.Events.InstabilityReasons)instabilityCause);
                 }
                 else if (eventClassName.CompareTo(WMIConsts.Events.NotifyShellEvent) == 0)
                 {
@@ -341,9 +341,9 @@ namespace Thunderbolt.Model
             return true;
         }
 
-        private ManagementObject GetDeviceObject(string UUID)
+        private ManagementObject GetDeviceObject(string uuid)
         {
-            return WMIUtils.GetObject(new ManagementScope(WMIConsts.TBTPath), WMIConsts.TBTPath, WMIConsts.Device.Path, UUID);
+            return WMIUtils.GetObject(new ManagementScope(WMIConsts.TBTPath), WMIConsts.TBTPath, WMIConsts.Device.Path, uuid);
         }
 
         /// <summary>
@@ -471,11 +471,11 @@ namespace Thunderbolt.Model
         {
             try
             {
-                var obj = GetWmiObject(WMIConsts.WmiClasses.SystemDrivers,
+                var driver = GetWmiObject(WMIConsts.WmiClasses.SystemDrivers,
                     $"DisplayName like '{WMIConsts.NetworkingDriverName}'",
                     product => product["Name"].ToString() == WMIConsts.NetworkingDriverUniqueIdentifier);
 
-                var version = FileVersionInfo.GetVersionInfo(obj["PathName"].ToString().Replace("system32", "Sysnative")).ProductVersion;
+                var version = FileVersionInfo.GetVersionInfo(driver["PathName"].ToString().Replace("system32", "Sysnative")).ProductVersion;
                 if (string.IsNullOrEmpty(version))
                 {
                     throw new Exception("WMI query returned an empty version string.");
@@ -563,22 +563,22 @@ namespace Thunderbolt.Model
             }
         }
 
-        public static string RetrieveDeviceId(string ControllerInstanceName)
+        public static string RetrieveDeviceId(string controllerInstanceName)
         {
             string ret = string.Empty;
 
-            int index = ControllerInstanceName.IndexOf("DEV_");
+            int index = controllerInstanceName.IndexOf("DEV_");
             if (index >= 0)
             {
-                ret = "(" + ControllerInstanceName.Substring(index + 4, 4) + ")";
+                ret = "(" + controllerInstanceName.Substring(index + 4, 4) + ")";
             }
 
             return ret;
         }
 
-        private static void UpdateController(Controller controller, int i, ManagementObject inst)
+        private static void UpdateController(Controller controller, int displayID, ManagementObject inst)
         {
-            controller.DisplayID = i;
+            controller.DisplayID = displayID;
             controller.PoweredOn = (bool)inst[WMIConsts.ControllerDetails.Fields.IsPoweredOn];
             controller.NumOfPorts = (uint)inst[WMIConsts.ControllerDetails.Fields.NumOfPorts];
             controller.SecurityLevel = (ThunderBoltSecurityLevel)(uint)inst[WMIConsts.ControllerDetails.Fields.SecurityLevel];
@@ -587,7 +587,7 @@ namespace Thunderbolt.Model
             controller.Generation = (uint)inst[WMIConsts.ControllerDetails.Fields.Generation];
             controller.TbtGeneration = ((uint)inst[WMIConsts.ControllerDetails.Fields.Generation]).ToString();
             controller.TbtGeneration = String.Format("{0} {1}", controller.TbtGeneration, RetrieveDeviceId((string)inst[WMIConsts.ControllerDetails.Fields.InstanceName]));
-            controller.SupportsExGpu = (bool)inst["SupportsExternalGpu"];
+            controller.SupportsExGpu = (bool)inst[WMIConsts.ControllerDetails.Fields.SupportsExternalGpu];
 
             controller.UpdatePorts();
             EtwLogger.Log.WmiInfo(controller.ToString());
@@ -750,8 +750,8 @@ namespace Thunderbolt.Model
             {
                 // Get list of possible ACL entries.
                 int enumerationCount;
-                string iPolicyFilePath;
-                ManagementObjectCollection querySet = WMIUtils.GetEnumeration(WMIConsts.ACLEntry.Path, out enumerationCount, null, null, 5, out iPolicyFilePath);
+                string enumerationError;
+                ManagementObjectCollection querySet = WMIUtils.GetEnumeration(WMIConsts.ACLEntry.Path, out enumerationCount, null, null, 5, out enumerationError);
                 // Clear the AcL
                 dataStore.ClearAcl();
 
@@ -779,7 +779,7 @@ namespace Thunderbolt.Model
             return true;
         }
 
-        private void UpdateTestDevice(Device device, object obj)
+        private void UpdateTestDevice(Device device, object arg)
         {
             uint chainPosition = device.PositionInChain;
             uint portIndex = device.Port.Index;
@@ -1015,14 +1015,14 @@ namespace Thunderbolt.Model
             device.Warnings = (EpWarning)queryObj[WMIConsts.Device.Fields.Warnings];
             device.ControllerId = (string)queryObj[WMIConsts.Device.Fields.ControllerId];
             device.PositionInChain = (uint)queryObj[WMIConsts.Device.Fields.PositionInChain] - 1;
-            device.ExternalGpu = (bool)queryObj["IsExternalGpu"];
+            device.ExternalGpu = (bool)queryObj[WMIConsts.Device.Fields.IsExternalGpu];
 
             if (device.ExternalGpu && !device.Port.Controller.SupportsExGpu)
             {
                 device.Warnings |= EpWarning.GpuNotSupported;
             }
 
-            device.BootApproved = (bool)queryObj["BootApproved"];
+            device.BootApproved = (bool)queryObj[WMIConsts.Device.Fields.BootApproved];
             EtwLogger.Log.WmiInfo(device.ToString());
         }
 
@@ -1062,8 +1062,8 @@ namespace Thunderbolt.Model
                 // Get the next device and add it to the devices collection.
                 // Update controllers.
                 int enumerationCount;
-                string iDeviceTreeFilePath;
-                ManagementObjectCollection querySet = WMIUtils.GetEnumeration(WMIConsts.Device.Path, out enumerationCount, null, null, 5, out iDeviceTreeFilePath);
+                string enumerationError;
+                ManagementObjectCollection querySet = WMIUtils.GetEnumeration(WMIConsts.Device.Path, out enumerationCount, null, null, 5, out enumerationError);
 
                 if (enumerationCount <= 0)
                 {

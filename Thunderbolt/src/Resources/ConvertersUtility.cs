@@ -33,7 +33,7 @@ namespace Thunderbolt.Resources
 
     public class TreeDeviceIndexConverter : IValueConverter
     {
-        public object Convert(object value, Type TargetType, object parameter, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             var device = value as Device;
 

@@ -6,7 +6,6 @@ using System;
 using System.Globalization;
 using Thunderbolt.Model;
 using System.Windows.Data;
-using Thunderbolt.Resources;
 
 namespace Thunderbolt.Resources
 {

@@ -7,13 +7,12 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Thunderbolt.Model;
 
 namespace Thunderbolt.Resources
 {
     public class IndexConverter : IValueConverter
     {
-        public Object Convert(Object value, Type TargetType, Object parameter, CultureInfo culture)
+        public Object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
         {
             // The value must be a ListViewItem inside a ListView; for example, the third row
             // yields "2".
