@@ -160,8 +160,7 @@ namespace WifiCredentialPrompter
                 if (NativeMethods.OpenProcessToken(proc.Handle, TOKEN_QUERY, out ptrTokenHandle))
                 {
                     WindowsIdentity wIdentity = new WindowsIdentity(ptrTokenHandle);
-                    string UserName = wIdentity.Name;
-                    return UserName;
+                    return wIdentity.Name;
                 }
                 else
                 {
@@ -193,8 +192,7 @@ namespace WifiCredentialPrompter
                 if (NativeMethods.OpenProcessToken(proc.Handle, TOKEN_QUERY, out ptrTokenHandle))
                 {
                     WindowsIdentity wIdentity = new WindowsIdentity(ptrTokenHandle);
-                    SecurityIdentifier userSID = wIdentity.User;
-                    return userSID;
+                    return wIdentity.User;
                 }
                 else
                 {

@@ -40,7 +40,7 @@ namespace WifiCredentialPrompter
         String _ssid = "";
         String _bssid = "";
         UInt64 _securityMask = 0x0C;
-        UInt64 _defaultMask = (UInt64)0x04;
+        UInt64 _defaultMask = 0x04;
         string[] securitySchemes = new string[] { "WEP", "WPA-Personal", "WPA2-Personal", "WPA3-Personal" };
         bool _IsEnterpriseSecurity = false;
         bool _IsWEP = false;
@@ -479,8 +479,7 @@ namespace WifiCredentialPrompter
         {
             while (m_RefreshThreadRun)
             {
-                Process[] proc_list = null;
-                proc_list = Process.GetProcessesByName("WifiCredentialPrompter");
+                Process[] proc_list = Process.GetProcessesByName("WifiCredentialPrompter");
                 if (proc_list.Length > 1)
                 {
                     Console.WriteLine("RefreshThreadFunc: Multiple WifiCredentialPrompter instances not allowed, count=" + proc_list.Length.ToString());
@@ -498,12 +497,12 @@ namespace WifiCredentialPrompter
 
                 if (_ConnectInProgress == true)
                 {
-                    String cur_s = SmartConnect.APS[_interfaceIndex].CurrentConnectStatus;
+                    String cur_status = SmartConnect.APS[_interfaceIndex].CurrentConnectStatus;
                     try
                     {
                         this.Invoke((MethodInvoker)delegate
                         {
-                            labelControl_status.Text = Properties.Resources.ConnectStatus + " " + cur_s;
+                            labelControl_status.Text = Properties.Resources.ConnectStatus + " " + cur_status;
                         });
                     }
                     catch (Exception ex)
@@ -511,7 +510,7 @@ namespace WifiCredentialPrompter
                         Console.WriteLine("RefreshThreadFunc:[invoking status delegate] " + ex.Message);
                     }
 
-                    if ("error" == cur_s)
+                    if ("error" == cur_status)
                     {
                         consecErrorCounter++;
                         if (consecErrorCounter > 2)
@@ -575,7 +574,7 @@ namespace WifiCredentialPrompter
                         }
                         else
                         {
-                            if ("connected" == cur_s && cur_bssid.Length > 0)
+                            if ("connected" == cur_status && cur_bssid.Length > 0)
                             {
                                 if ((DateTime.Now - _ConnectInProgressStartTime).TotalSeconds > 10 && ErrorWasDisplayedAtleastOnce == false)
                                 {
@@ -808,8 +807,8 @@ namespace WifiCredentialPrompter
             }
 
             SmartConnect.UpdateArt = ART.Art.Make();
-            bool b_out = SmartConnect.APS[_interfaceIndex].ConnectAP(local_ssid, _bssid, profileText, checkBox_remember.Checked);
-            if (b_out == true)
+            bool b_requested = SmartConnect.APS[_interfaceIndex].ConnectAP(local_ssid, _bssid, profileText, checkBox_remember.Checked);
+            if (b_requested == true)
             {
                 DisableControlsForConnectionInProgress(true);
                 Console.WriteLine("simpleButton_connect_Click: successfully requested connect to: " + local_ssid + ", " + _bssid);
